@@ -434,6 +434,11 @@ namespace VALVINOR.Adi.Interop
 		/// ADI 4.pre12: Hdbt module firmware.
 		/// </summary>
 		PanelHdbtFirmware = 43,
+
+		/// <summary>
+		/// Update data: the activated device configuration (a zip archive).
+		/// </summary>
+		Update = 44,
 	}
 
 	/// <summary>
@@ -1916,10 +1921,14 @@ namespace VALVINOR.Adi.Interop
 		PanelLocal = 88,
 
 		/// <summary>
-		/// This is the last member and has no trailing comma. Add one before appending a new
-		/// member, and continue from 90.
+		/// Code 89.
 		/// </summary>
-		NumberOfSupportedPanels = 89
+		NumberOfSupportedPanels = 89,
+
+		/// <summary>
+		/// Code 90. The selected panel module is synthesised, so no module hardware can be read.
+		/// </summary>
+		ModuleIsSynthesised = 90,
 	}
 
 	/// <summary>
@@ -2251,9 +2260,14 @@ namespace VALVINOR.Adi.Interop
 		UserInfo = 2,
 
 		/// <summary>
-		/// State is the last code, 3.
+		/// Code 3.
 		/// </summary>
 		State = 3,
+
+		/// <summary>
+		/// Code 4. Several LED matrices are supported.
+		/// </summary>
+		SupportMultiLedMatrix = 4,
 	}
 
 	/// <summary>
@@ -2817,9 +2831,14 @@ namespace VALVINOR.Adi.Interop
 		BusFan = 0x0C,
 
 		/// <summary>
-		/// The highest module number, 0x0D. New modules continue from 0x0E.
+		/// Code 0x0D.
 		/// </summary>
 		Exp = 0x0D,
+
+		/// <summary>
+		/// CMOS battery module, 0x0E, the highest module number. New modules continue from 0x0F.
+		/// </summary>
+		Cmos = 0x0E,
 	}
 
 	/// <summary>

@@ -37,7 +37,7 @@ namespace VALVINOR.Adi.Service
         {
             // A failed query is treated the same as zero panels, so panel monitoring stays off for
             // the lifetime of this instance.
-            if (!NativeMethods.AdiGetHardwareValue(HardwareValue.PanelCount, out byte panelCount) || panelCount == 0) {
+            if (!NativeMethods.AdiGetHardwareValue(HardwareValue.NumberOfSupportedPanels, out byte panelCount) || panelCount == 0) {
                 // No panels supported
                 panelsSupported = false;
             }
@@ -87,7 +87,7 @@ namespace VALVINOR.Adi.Service
                     }
 
                     if (settings.MonitorPcTemperatures &&
-                        NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Temperature, moduleNumber, itemNumber, out var tempAlarm))
+                        NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Alarm, moduleNumber, itemNumber, out bool tempAlarm))
                     {
                         // One alarm per module and item pair; updating through AlarmState only
                         // logs when the value changes, while a new entry logs its initial state
@@ -108,7 +108,7 @@ namespace VALVINOR.Adi.Service
                     }
 
                     if (settings.MonitorPcFans &&
-                        NativeMethods.AdiGetModuleFanValue(ModuleFanValue.FanStatus, moduleNumber, itemNumber, out var fanAlarm))
+                        NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Alarm, moduleNumber, itemNumber, out bool fanAlarm))
                     {
                         // Fan alarms are looked up separately from temperature alarms, so the same
                         // module and item can hold one of each.
@@ -152,7 +152,7 @@ namespace VALVINOR.Adi.Service
                         return;
                     }
 
-                    if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelInstalled, out bool panelInstalled) &&
+                    if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelDetected, out bool panelInstalled) &&
                         panelInstalled)
                     {
                         foreach (var moduleNumber in panelModuleNumbers)
@@ -179,7 +179,7 @@ namespace VALVINOR.Adi.Service
                                     // Repeats the check made at entry; it only matters if the
                                     // setting changes while the loop runs.
                                     if (settings.MonitorPanelTemperatures &&
-                                        NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Temperature, panelNumber, moduleNumber, itemNumber, out var tempAlarm))
+                                        NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Alarm, panelNumber, moduleNumber, itemNumber, out bool tempAlarm))
                                     {
                                         if (alarmList.Find(x => x is PanelAlarm && (x as PanelAlarm)?.PanelNumber == panelNumber && (x as PanelAlarm)?.PanelModuleNumber == moduleNumber && (x as PanelAlarm)?.ItemNumber == itemNumber) is PanelAlarm panelAlarm)
                                         {
@@ -208,10 +208,10 @@ namespace VALVINOR.Adi.Service
             {
                 return;
             }
-            if (NativeMethods.AdiGetHardwareValue(HardwareValue.CmosBatteryState, out CmosBatteryState batteryState))
+            if (NativeMethods.AdiGetHardwareValue(HardwareValue.BatteryState, out CmosBatteryState batteryState))
             {
                 // Any state other than good counts as an alarm, including states not yet known.
-                bool batteryAlarm = batteryState != CmosBatteryState.CmosBatteryGood;
+                bool batteryAlarm = batteryState != CmosBatteryState.Good;
                 // Only transitions are logged, so a battery that stays bad produces a single
                 // entry.
                 if (lastCmosBatteryAlarm != batteryAlarm)
@@ -231,7 +231,7 @@ namespace VALVINOR.Adi.Service
             if (NativeMethods.AdiGetHardwareValue(HardwareValue.UpsStatus, out UpsStatus upsStatus))
             {
                 // Only battery overcurrent raises the alarm; every other UPS status counts as OK.
-                bool upsAlarm = upsStatus == UpsStatus.UpsBatOverCurrent;
+                bool upsAlarm = upsStatus == UpsStatus.OverCurrent;
                 if (lastUpsAlarm != upsAlarm)
                 {
                     if (upsAlarm)

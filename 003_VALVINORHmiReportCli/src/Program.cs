@@ -59,8 +59,8 @@ namespace VALVINOR.Hmi.Report.Cli
                     {
                         // Both values must be read for the device-based title; otherwise it stays
                         // "HMI Report".
-                        if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.Name, ModuleNumber.M0, 0, out string name) &&
-                            NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.Version, ModuleNumber.M0, 0, out string version))
+                        if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ModelNumber, ModuleNumber.System, 0, out string name) &&
+                            NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.SettingsVersion, ModuleNumber.System, 0, out string version))
                         {
                             title = $"{name}_{version}";
                         }
