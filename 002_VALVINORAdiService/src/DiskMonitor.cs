@@ -86,7 +86,7 @@ namespace VALVINOR.Adi.Service
 
             protected override void WriteEventLog()
             {
-                eventLog.WriteEntry(this.AlarmState ? BrAdiSvcEventLog.EventLogMessage.SmartAttributeAlarm : BrAdiSvcEventLog.EventLogMessage.SmartAttributeOk, new[] { Name});
+                eventLog.WriteEntry(this.AlarmState ? BrAdiSvcEventLog.EventLogMessage.SmartAlarm : BrAdiSvcEventLog.EventLogMessage.SmartOk, new[] { Name});
             }
         }
 
