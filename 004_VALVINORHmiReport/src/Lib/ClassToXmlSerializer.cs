@@ -2,7 +2,7 @@ using System;
 using System.Xml.Serialization;
 using System.IO;
 
-namespace VALVINOR.Hmi.Report.Lib
+namespace VALVINOR.Hmi.Report.Library
 {
     /// <summary>
     /// Wraps one XmlSerializer bound to a file path; every failure is swallowed, so callers never

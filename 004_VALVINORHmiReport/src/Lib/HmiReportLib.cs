@@ -12,7 +12,7 @@ using VALVINOR.Adi.Interop;
 
 #endregion
 
-namespace VALVINOR.Hmi.Report.Lib
+namespace VALVINOR.Hmi.Report.Library
 {
     public class HmiReportLib
     {
@@ -130,14 +130,14 @@ namespace VALVINOR.Hmi.Report.Lib
                 CreateReportFile(tmpHtmlFile, ct);
 
                 CurrentReportGroup = Properties.Resources.ReportGeneratorStepLogFiles;
-                NativeMethods.AdiUploadFile(Path.Combine(tmpDir, "System.bin"), DeviceDataType.Canopen, null, IntPtr.Zero);
+                NativeMethods.AdiUploadFile(Path.Combine(tmpDir, "System.bin"), DeviceDataType.System, null, IntPtr.Zero);
                 SetProgress(++reportGenerationStep, reportGenerationSteps);
                 CurrentReportGroup = Properties.Resources.ReportGeneratorStepLogFiles;
-                NativeMethods.AdiUploadFile(Path.Combine(tmpDir, "System2.bin"), DeviceDataType.ConfigHistory,
+                NativeMethods.AdiUploadFile(Path.Combine(tmpDir, "System2.bin"), DeviceDataType.System2,
                     null, IntPtr.Zero);
                 SetProgress(++reportGenerationStep, reportGenerationSteps);
                 CurrentReportGroup = Properties.Resources.ReportGeneratorStepLogFiles;
-                NativeMethods.AdiUploadFile(Path.Combine(tmpDir, "System3.bin"), DeviceDataType.ConfigStartup,
+                NativeMethods.AdiUploadFile(Path.Combine(tmpDir, "System3.bin"), DeviceDataType.System3,
                     null, IntPtr.Zero);
                 SetProgress(++reportGenerationStep, reportGenerationSteps);
                 CurrentReportGroup = Properties.Resources.ReportGeneratorStepLogFiles;
@@ -328,8 +328,9 @@ namespace VALVINOR.Hmi.Report.Lib
             string filename;
 
             // WERUNTIME.INI is taken from the root of the Windows drive, not from the Windows
-            // folder.
-            filename = Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows)),
+            // folder. Mono reports an empty Windows folder; the appended separator makes that the
+            // root directory.
+            filename = Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + Path.DirectorySeparatorChar),
                 "WERUNTIME.INI");
             // Missing files are skipped; File.Copy without overwrite would throw if the target
             // existed, which the freshly cleared temp folder prevents.

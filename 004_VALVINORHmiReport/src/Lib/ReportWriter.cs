@@ -1,17 +1,17 @@
 #region Using Directives
 using System;
 using System.Diagnostics.CodeAnalysis;
-using VALVINOR.Hmi.Report.Lib.Properties;
+using VALVINOR.Hmi.Report.Library.Properties;
 
 #endregion
 
-namespace VALVINOR.Hmi.Report.Lib
+namespace VALVINOR.Hmi.Report.Library
 {
     /// <summary>
     /// Each writer keeps one open item and group at a time; calls must nest as group, item, result,
     /// close item, close group.
     /// </summary>
-    internal abstract class ReportWriter
+    internal abstract class ReportWriter : IDisposable
     {
         protected string fileName = String.Empty;
         /// <summary>
@@ -45,14 +45,16 @@ namespace VALVINOR.Hmi.Report.Lib
             Seconds,
             Milliseconds,
             Watt,
-            Decibel
+            Decibel,
+            Binary
         };
 
         public enum ErrorValue
         {
             No,
             Failed,
-            SensorAlarm
+            SensorAlarm,
+            Warning
         }
 
         public ReportWriter(string fileName)
@@ -105,6 +107,16 @@ namespace VALVINOR.Hmi.Report.Lib
         public void Abort()
         {
             aborted = true;
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
         }
     }
 }

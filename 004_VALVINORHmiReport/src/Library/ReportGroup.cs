@@ -18,7 +18,7 @@ namespace VALVINOR.Hmi.Report.Library
       this.report = report ?? throw new ArgumentNullException(nameof(report));
 
       // A failed read is treated the same as a zero value: automation panels count as unsupported.
-      if (!NativeMethods.AdiGetHardwareValue(HardwareValue.AutomationPanelSupport, out Byte value) || value == 0)
+      if (!NativeMethods.AdiGetHardwareValue(HardwareValue.NumberOfSupportedPanels, out Byte value) || value == 0)
       {
         AutomationPanelsSupported = false;
       }

@@ -24,7 +24,7 @@ namespace VALVINOR.Hmi.Report.Library
       // failing the whole report.
       try
       {
-        if (!NativeMethods.AdiGetDeviceType(ref type) || type == DeviceType.Unknown)
+        if (!NativeMethods.AdiGetDeviceType(out type) || type == DeviceType.Unknown)
         {
           return;
         }
@@ -47,7 +47,7 @@ namespace VALVINOR.Hmi.Report.Library
     {
       // Firmware Version
       report.OpenNewItem(Resources.ReportGroupBiosItemVersionName, null);
-      if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.Bios, out String biosVersion))
+      if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.BiosVersion, out String biosVersion))
       {
         report.WriteItemResult(biosVersion, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
       }
@@ -61,7 +61,7 @@ namespace VALVINOR.Hmi.Report.Library
 
       // Build Date
       report.OpenNewItem(Resources.ReportGroupBiosItemBuildDateName, null);
-      if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.BiosBuildDate, out String buildDate))
+      if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.BiosDate, out String buildDate))
       {
         report.WriteItemResult(buildDate, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
       }

@@ -91,7 +91,7 @@ namespace VALVINOR.Hmi.Report.Library
             report.OpenNewItem(Resources.ReportGroupDriverAndToolsItemHypervisorSyncName, null);
             // Both the call and the value must succeed to show Supported. A successful call that
             // reports false falls through to the error checks.
-            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.IsHypervisorSupported, out bool hypervisorSupported) && hypervisorSupported)
+            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.HypervisorSupported, out bool hypervisorSupported) && hypervisorSupported)
             {
                 report.WriteItemResult(Resources.Supported, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
@@ -141,7 +141,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // Unlike the hypervisor check, a successful call always yields a definite Supported or
             // Not supported value here.
-            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.IsInterruptSupported, out bool interruptSupported))
+            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.InterruptSupported, out bool interruptSupported))
             {
                 report.WriteItemResult(interruptSupported ? Resources.Supported : Resources.NotSupported,
                     ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);

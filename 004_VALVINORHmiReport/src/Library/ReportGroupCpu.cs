@@ -93,11 +93,11 @@ namespace VALVINOR.Hmi.Report.Library
       DeviceType deviceType = default(DeviceType);
       // Board type is only queried on recognised panel hardware; a failed device-type query is
       // treated the same as a general device.
-      if (NativeMethods.AdiGetDeviceType(ref deviceType) && deviceType != DeviceType.General)
+      if (NativeMethods.AdiGetDeviceType(out deviceType) && deviceType != DeviceType.Unknown)
       {
        // board type
        report.OpenNewItem(Properties.Resources.ReportGroupCpuItemBoardTypeName, null);
-       if (NativeMethods.AdiGetHardwareValue(HardwareValue.BoardName, out string valHardwareValue))
+       if (NativeMethods.AdiGetHardwareValue(HardwareValue.CpuBoardType, out string valHardwareValue))
        {
         report.WriteItemResult(valHardwareValue, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
        }
@@ -129,14 +129,14 @@ namespace VALVINOR.Hmi.Report.Library
    try
    {
     DeviceType deviceType = default(DeviceType);
-    if (!NativeMethods.AdiGetDeviceType(ref deviceType) || deviceType == DeviceType.General)
+    if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == DeviceType.Unknown)
     {
      return;
     }
 
     // CPU Temperature
 
-    if (NativeMethods.AdiGetTemperature(TemperatureValue.System, out sbyte iSystem))
+    if (NativeMethods.AdiGetTemperature(TemperatureValue.CpuInternal, out sbyte iSystem))
     {
      report.AddNewCategory(Properties.Resources.ReportGroupCpuCategoryTemp, null);
      report.OpenNewItem(Properties.Resources.ReportGroupCpuItemTempName, null);

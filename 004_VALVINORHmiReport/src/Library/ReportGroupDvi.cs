@@ -34,7 +34,7 @@ namespace VALVINOR.Hmi.Report.Library
    try
    {
     DeviceType deviceType = default(DeviceType);
-    if (!NativeMethods.AdiGetDeviceType(ref deviceType) || deviceType == DeviceType.General)
+    if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == DeviceType.Unknown)
     {
      return;
     }
@@ -82,29 +82,29 @@ namespace VALVINOR.Hmi.Report.Library
    // covers the base block plus one extension.
    byte[] puniEDID = new byte[256];
       
-   FactoryValue valConnectState = FactoryValue.DviConnectState;
-   FactoryValue valHSize = FactoryValue.DviResolutionH;
-   FactoryValue valVSize = FactoryValue.DviResolutionV;
+   FactoryValue valConnectState = FactoryValue.Dvi1Settings;
+   FactoryValue valHSize = FactoryValue.Dvi1DisplayHorizontalResolution;
+   FactoryValue valVSize = FactoryValue.Dvi1DisplayVerticalResolution;
 
    switch (dviChannel)
    {
     case 1:
-     valConnectState = FactoryValue.DviConnectState;
-     valHSize = FactoryValue.DviResolutionH;
-     valVSize = FactoryValue.DviResolutionV;
+     valConnectState = FactoryValue.Dvi1Settings;
+     valHSize = FactoryValue.Dvi1DisplayHorizontalResolution;
+     valVSize = FactoryValue.Dvi1DisplayVerticalResolution;
      break;
     
     case 2:
-     valConnectState = FactoryValue.Dvi2ConnectState;
-     valHSize = FactoryValue.Dvi2ResolutionH;
-     valVSize = FactoryValue.Dvi2ResolutionV;
+     valConnectState = FactoryValue.Dvi2Settings;
+     valHSize = FactoryValue.Dvi2DisplayHorizontalResolution;
+     valVSize = FactoryValue.Dvi2DisplayVerticalResolution;
      break;
     
     default:
     case 3:
-     valConnectState = FactoryValue.Dvi3ConnectState;
-     valHSize = FactoryValue.Dvi3ResolutionH;
-     valVSize = FactoryValue.Dvi3ResolutionV;
+     valConnectState = FactoryValue.Dvi3Settings;
+     valHSize = FactoryValue.Dvi3DisplayHorizontalResolution;
+     valVSize = FactoryValue.Dvi3DisplayVerticalResolution;
      break;
    }
    

@@ -33,7 +33,7 @@ namespace VALVINOR.Hmi.Report.Library
    try
    {
     DeviceType deviceType = default(DeviceType);
-    if (!NativeMethods.AdiGetDeviceType(ref deviceType) || deviceType == DeviceType.General)
+    if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == DeviceType.Unknown)
     {
      return;
     }
@@ -46,7 +46,7 @@ namespace VALVINOR.Hmi.Report.Library
    bool bCreated = false;
    
    // CPU fan mode
-   if (NativeMethods.AdiGetFanValue(FanValue.CpuMinRpmPercent, out byte iCPUFanMinRPM))
+   if (NativeMethods.AdiGetFanValue(FanValue.MinimumSpeed, out byte iCPUFanMinRPM))
    {
     report.AddNewGroup(Properties.Resources.ReportGroupFanGroupName, Properties.Resources.ReportGroupFanGroupDescription, null, null);
     report.OpenNewItem(Properties.Resources.ReportGroupFanItemFanMinSpeedName, null);
@@ -59,7 +59,7 @@ namespace VALVINOR.Hmi.Report.Library
    }
    
    // bus fan mode
-   if (NativeMethods.AdiGetFanValue(FanValue.BusMinRpmPercent, out byte iBusFanSpeed))
+   if (NativeMethods.AdiGetFanValue(FanValue.MinimumSpeed2, out byte iBusFanSpeed))
    {
     // The group may not exist yet when the CPU fan value was unavailable but the bus fan value is
     // readable.

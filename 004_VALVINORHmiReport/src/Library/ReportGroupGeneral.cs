@@ -35,7 +35,7 @@ namespace VALVINOR.Hmi.Report.Library
    try
    {
     DeviceType deviceType = default(DeviceType);
-    if (!NativeMethods.AdiGetDeviceType(ref deviceType) || deviceType == DeviceType.General)
+    if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == DeviceType.Unknown)
     {
      return;
     }
@@ -95,7 +95,7 @@ namespace VALVINOR.Hmi.Report.Library
 
    // configuration available
 
-   if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.Valid, out bool valid))
+   if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.State, out bool valid))
    {
     // Version, build date, user info and key layer are only read for a valid configuration; each
     // item is opened and closed on its own path.
@@ -107,7 +107,7 @@ namespace VALVINOR.Hmi.Report.Library
      report.CloseItem();
 
      report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemKeyCfgVersionName, null);
-     if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.Version, out string strKeyVersion))
+     if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.SettingsVersion, out string strKeyVersion))
      {
       report.WriteItemResult(strKeyVersion, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
      }
@@ -156,7 +156,7 @@ namespace VALVINOR.Hmi.Report.Library
      report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemKeyCfgKeyLayerModeName,
       Properties.Resources.ReportGroupGeneralItemKeyCfgKeyLayerModeDesc);
      KeyLayerMode keyLayerMode = default(KeyLayerMode);
-     if (NativeMethods.AdiGetKeyLayerMode(ref keyLayerMode))
+     if (NativeMethods.AdiGetKeyLayerMode(out keyLayerMode))
      {
       // The enum name is written, though the item is marked with the decimal format.
       report.WriteItemResult(keyLayerMode.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
@@ -194,7 +194,7 @@ namespace VALVINOR.Hmi.Report.Library
    // power management extender mode
 
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemPmeModeName, null);
-   if (NativeMethods.AdiGetFactoryValue(FactoryValue.PowerManagementMode, out bool enabled))
+   if (NativeMethods.AdiGetFactoryValue(FactoryValue.PmeMode, out bool enabled))
    {
     // Power management, power extender and update mode are flagged as a warning when enabled; the
     // real-time and hypervisor settings below are never flagged.
@@ -209,7 +209,7 @@ namespace VALVINOR.Hmi.Report.Library
    // power extender mode
 
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemPxeModeName, null);
-   if (NativeMethods.AdiGetFactoryValue(FactoryValue.PowerExtenderMode, out enabled))
+   if (NativeMethods.AdiGetFactoryValue(FactoryValue.PxeMode, out enabled))
    {
     report.WriteItemResult(enabled ? Properties.Resources.Enabled : Properties.Resources.Disabled, enabled ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
    }
@@ -235,7 +235,7 @@ namespace VALVINOR.Hmi.Report.Library
    // real-time environment (RTOS-32)
 
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemRealtimeEnvironmentName, null);
-   if (NativeMethods.AdiGetFactoryValue(FactoryValue.RealtimeEnvironmentV2, out enabled))
+   if (NativeMethods.AdiGetFactoryValue(FactoryValue.RealtimeEnvironment, out enabled))
    {
     report.WriteItemResult(enabled ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
    }
@@ -248,7 +248,7 @@ namespace VALVINOR.Hmi.Report.Library
    // hypervisor mode
 
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemHypervisorEnvironmentName, null);
-   if (NativeMethods.AdiGetFactoryValue(FactoryValue.HypervisorEnvironmentV2, out enabled))
+   if (NativeMethods.AdiGetFactoryValue(FactoryValue.HypervisorEnvironment, out enabled))
    {
     report.WriteItemResult(enabled ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
    }
@@ -272,7 +272,7 @@ namespace VALVINOR.Hmi.Report.Library
    // GetTempFileName creates an empty file, so it exists even if the upload fails and must always
    // be deleted afterwards.
    string strFile = Path.GetTempFileName();
-   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.SystemData, null, IntPtr.Zero))
+   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.System, null, IntPtr.Zero))
    {
     // Only the size of the uploaded data is reported, not its contents.
     report.WriteItemResult(new FileInfo(strFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
@@ -290,7 +290,7 @@ namespace VALVINOR.Hmi.Report.Library
 
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemSystemData2Name, null);
    strFile = Path.GetTempFileName();
-   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.SystemDataExtended, null, IntPtr.Zero))
+   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.System2, null, IntPtr.Zero))
    {
     report.WriteItemResult(new FileInfo(strFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
    }
@@ -305,7 +305,7 @@ namespace VALVINOR.Hmi.Report.Library
 
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemSystemData3Name, null);
    strFile = Path.GetTempFileName();
-   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.SystemStateInfo, null, IntPtr.Zero))
+   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.System3, null, IntPtr.Zero))
    {
     report.WriteItemResult(new FileInfo(strFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
    }

@@ -434,7 +434,9 @@ namespace VALVINOR.Hmi.Report.Library
         {
             // The INI file is looked up at the root of the system drive. If it is absent, the
             // category is not added at all.
-            var weRuntimeIni = Path.Combine(Path.GetPathRoot(Environment.SystemDirectory), "WERUNTIME.INI");
+            // Mono reports an empty system directory, which GetPathRoot refuses; the appended
+            // separator makes that the root directory and leaves a Windows path's root as it is.
+            var weRuntimeIni = Path.Combine(Path.GetPathRoot(Environment.SystemDirectory + Path.DirectorySeparatorChar), "WERUNTIME.INI");
             if (!File.Exists(weRuntimeIni))
                 return;
 

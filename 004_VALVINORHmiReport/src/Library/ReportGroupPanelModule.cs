@@ -63,7 +63,7 @@ namespace VALVINOR.Hmi.Report.Library
             {
                 // A false return or an Undefined device type means there is no ADI device, so no
                 // group is written at all.
-                if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == DeviceType.Undefined)
+                if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == DeviceType.Unknown)
                 {
                     return;
                 }
@@ -97,11 +97,11 @@ namespace VALVINOR.Hmi.Report.Library
             if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLinked, out bool isAvailable) && isAvailable)
             {
                 // A failed PanelIsLocal query is handled the same as a non-local panel.
-                if (!NativeMethods.AdiGetHardwareValue(HardwareValue.PanelIsLocal, out isPanel) || !isPanel)
+                if (!NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLocal, out isPanel) || !isPanel)
                 {
                     // Only Module0 writes the short group, so a panel with several modules does
                     // not get repeated status groups.
-                    if (this.moduleNumber == PanelModuleNumber.Module0)
+                    if (this.moduleNumber == PanelModuleNumber.Panel)
                     {
                         // Add a group which lists the mandatory information only.
                         report.AddNewGroupWithManualSubCats(string.Format(CultureInfo.CurrentCulture, Properties.Resources.ReportGroupPanelModuleGroupName, moduleName), string.Format(CultureInfo.CurrentCulture, Properties.Resources.ReportGroupPanelModuleGroupDescription, moduleName));
@@ -115,7 +115,7 @@ namespace VALVINOR.Hmi.Report.Library
             }
 
             // Panel module, local panel or mobile panel controller.
-            if (!isPanel && this.moduleNumber != PanelModuleNumber.Module2)
+            if (!isPanel && this.moduleNumber != PanelModuleNumber.Conv)
             {
                 return;
             }
@@ -129,7 +129,7 @@ namespace VALVINOR.Hmi.Report.Library
             {
                 // As on the linked path, only Module0 writes the group, so it appears once per
                 // panel.
-                if (this.moduleNumber == PanelModuleNumber.Module0)
+                if (this.moduleNumber == PanelModuleNumber.Panel)
                 {
                     // Read module name.
                     if (!NativeMethods.AdiGetPanelModuleName(panelNumber, moduleNumber, out displayName))
@@ -164,7 +164,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // A failed availability query and an unavailable module are both skipped silently,
             // with no group written.
-            if (NativeMethods.AdiGetPanelModuleHardwareValue(ModuleHardwareValue.ModuleAvaliabelFlag, panelNumber, moduleNumber, 0, out bool moduleAvailable) && moduleAvailable)
+            if (NativeMethods.AdiGetPanelModuleHardwareValue(ModuleHardwareValue.Present, panelNumber, moduleNumber, 0, out bool moduleAvailable) && moduleAvailable)
             {
                 // Read module name.
                 if (!NativeMethods.AdiGetPanelModuleName(panelNumber, moduleNumber, out displayName))
@@ -177,7 +177,7 @@ namespace VALVINOR.Hmi.Report.Library
                 // Status, USB, display, key and LED data are panel-wide, so only Module0 lists
                 // them. Firmware, factory, statistics and temperature data are listed for every
                 // available module.
-                if (this.moduleNumber == PanelModuleNumber.Module0)
+                if (this.moduleNumber == PanelModuleNumber.Panel)
                 {
                     report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryStatus);
                     CommonInfo();
@@ -190,7 +190,7 @@ namespace VALVINOR.Hmi.Report.Library
                 this.ModuleStatistics();
                 this.ModuleTemperatures();
 
-                if (this.moduleNumber == PanelModuleNumber.Module0)
+                if (this.moduleNumber == PanelModuleNumber.Panel)
                 {
                     this.UsbEnableStates();
 
@@ -205,7 +205,7 @@ namespace VALVINOR.Hmi.Report.Library
                     report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryLeds);
                     this.Leds();
                 }
-                else if (this.moduleNumber == PanelModuleNumber.Module4)
+                else if (this.moduleNumber == PanelModuleNumber.Hdbt)
                 {
                     // SDL4 statistic information.
                     this.Sdl4Stat();
@@ -230,7 +230,7 @@ namespace VALVINOR.Hmi.Report.Library
             // The link item shows the PanelIsLocal value. When that query fails, `panel` is false
             // and the lock items are skipped.
             report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemPanelLinkedName);
-            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelIsLocal, out bool panel))
+            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLocal, out bool panel))
             {
                 report.WriteItemResult(panel ? Properties.Resources.Yes : Properties.Resources.No, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
             }
@@ -251,7 +251,7 @@ namespace VALVINOR.Hmi.Report.Library
             }
 
             report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemPanelLockedName);
-            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelIsLocked, out bool panelLock))
+            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLocked, out bool panelLock))
             {
                 report.WriteItemResult(panelLock ? Properties.Resources.Yes : Properties.Resources.No, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
             }
@@ -285,7 +285,7 @@ namespace VALVINOR.Hmi.Report.Library
         private void FirmwareInfo()
         {
             // FPGA information.
-            if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.FpgaId, panelNumber, moduleNumber, 0, out string id))
+            if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.Id, panelNumber, moduleNumber, 0, out string id))
             {
                 // The FPGA category appears only when the FPGA ID can be read. After that,
                 // revision failures are written as errors, while optional values are left out when
@@ -299,7 +299,7 @@ namespace VALVINOR.Hmi.Report.Library
 
                 // FPGA firmware version.
                 report.OpenNewItem(name: Properties.Resources.ReportGroupItemFpgaVersionName);
-                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.FpgaRevision, panelNumber, moduleNumber, 0, out string revision))
+                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.Version, panelNumber, moduleNumber, 0, out string revision))
                 {
                     report.WriteItemResult(revision, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 }
@@ -311,7 +311,7 @@ namespace VALVINOR.Hmi.Report.Library
                 report.CloseItem();
 
                 // FPGA boot information
-                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.FpgaBootArea, panelNumber, moduleNumber, 0, out int fpgaBootArea))
+                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.BootInfo, panelNumber, moduleNumber, 0, out int fpgaBootArea))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupItemFpgaBootInfoName);
                     // Only the value 1 means the high boot area. Any other value is shown as the
@@ -321,7 +321,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // FPGA CRC information.
-                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.FpgaCrcError, panelNumber, moduleNumber, 0, out bool fpgaCrcError))
+                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.CrcInfo, panelNumber, moduleNumber, 0, out bool fpgaCrcError))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupItemFpgaCrcStateName);
                     // A CRC error also marks the item as failed, so it stands out in the report.
@@ -330,7 +330,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // FPGA update counter information.
-                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.FpgaUpdateCount, panelNumber, moduleNumber, 0, out int fpgaUpdateCount))
+                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.BootCounter, panelNumber, moduleNumber, 0, out int fpgaUpdateCount))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupItemFpgaUpdateCntName);
                     report.WriteItemResult(fpgaUpdateCount.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
@@ -351,7 +351,7 @@ namespace VALVINOR.Hmi.Report.Library
         private void ModuleFactorySettings()
         {
             // Device ID; mandatory value used to determine if module is available
-            if (!NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.DevId, panelNumber, moduleNumber, 0, out uint devId))
+            if (!NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.DeviceId, panelNumber, moduleNumber, 0, out uint devId))
             {
                 // The device ID decides whether the module has factory data. Without it the whole
                 // factory category is left out.
@@ -363,7 +363,7 @@ namespace VALVINOR.Hmi.Report.Library
             report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryFactorySettings);
 
             // Version number.
-            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.Version, panelNumber, moduleNumber, 0, out string version))
+            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.SettingsVersion, panelNumber, moduleNumber, 0, out string version))
             {
                 report.OpenNewItem(name: Properties.Resources.ReportGroupItemVersionName);
                 report.WriteItemResult(version, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
@@ -433,7 +433,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // Component id
             report.OpenNewItem(name: Properties.Resources.ReportGroupItemCompIdName, description: Properties.Resources.ReportGroupItemCompIdDesc);
-            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ComponentId, panelNumber, moduleNumber, 0, out ushort compId))
+            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.CompatibilityId, panelNumber, moduleNumber, 0, out ushort compId))
             {
                 report.WriteItemResult(compId.ToString("X4", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
@@ -445,7 +445,7 @@ namespace VALVINOR.Hmi.Report.Library
             report.CloseItem();
 
             // Parameter id
-            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ParameterId, panelNumber, moduleNumber, 0, out uint parId))
+            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ParentDeviceId, panelNumber, moduleNumber, 0, out uint parId))
             {
                 // Parameter IDs are optional and are left out entirely when unreadable, unlike the
                 // mandatory items above.
@@ -455,7 +455,7 @@ namespace VALVINOR.Hmi.Report.Library
             }
 
             // Parameter component id
-            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ParameterComponentId, panelNumber, moduleNumber, 0, out ushort parCompId))
+            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ParentCompatibilityId, panelNumber, moduleNumber, 0, out ushort parCompId))
             {
                 report.OpenNewItem(name: Properties.Resources.ReportGroupItemParCompIdName, description: Properties.Resources.ReportGroupItemParCompIdDesc);
                 report.WriteItemResult(parCompId.ToString("X4", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
@@ -466,12 +466,12 @@ namespace VALVINOR.Hmi.Report.Library
             report.OpenNewItem(name: Properties.Resources.ReportGroupItemRawDataName, description: Properties.Resources.ReportGroupItemRawDataDesc);
             // The length is queried first so the buffer matches the raw data size. A length of 0
             // gives an empty array.
-            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.RawDataLen, panelNumber, moduleNumber, 0, out ushort rawDataLen))
+            if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.SettingsSize, panelNumber, moduleNumber, 0, out ushort rawDataLen))
             {
                 byte[] rawData = new byte[rawDataLen];
                 // The second argument of ConvertToHex differs from the key and LED matrix calls,
                 // which pass false.
-                if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.RawData, panelNumber, moduleNumber, 0, rawData))
+                if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.Settings, panelNumber, moduleNumber, 0, rawData))
                 {
                     report.WriteItemResult(ConvertToHex(rawData, true), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
                 }
@@ -507,7 +507,7 @@ namespace VALVINOR.Hmi.Report.Library
             for (byte idx = 0; idx < 4; idx++)
             {
                 // Power on counters
-                if (NativeMethods.AdiGetPanelModuleStatisticsValue(ModuleStatisticsValue.PowerOnCounter, panelNumber, moduleNumber, idx, out uint counter))
+                if (NativeMethods.AdiGetPanelModuleStatisticsValue(ModuleStatisticsValue.OnCycles, panelNumber, moduleNumber, idx, out uint counter))
                 {
                     if (!infoValid)
                     {
@@ -530,7 +530,7 @@ namespace VALVINOR.Hmi.Report.Library
                     report.CloseItem();
 
                     // Power on hours
-                    if (NativeMethods.AdiGetPanelModuleStatisticsValue(ModuleStatisticsValue.PowerOnHours, panelNumber, moduleNumber, idx, out float hours))
+                    if (NativeMethods.AdiGetPanelModuleStatisticsValue(ModuleStatisticsValue.OnHours, panelNumber, moduleNumber, idx, out float hours))
                     {
                         if (idx == 1)
                         {
@@ -566,7 +566,7 @@ namespace VALVINOR.Hmi.Report.Library
             for (byte idx = 0; idx < 4; idx++)
             {
                 // Temperature
-                if (NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.CurrentTemperature, panelNumber, moduleNumber, idx, out float curTemp))
+                if (NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Temperature, panelNumber, moduleNumber, idx, out float curTemp))
                 {
                     if (!infoValid)
                     {
@@ -577,7 +577,7 @@ namespace VALVINOR.Hmi.Report.Library
                     // Subcategories are numbered from 1, so sensor index 0 is shown as sensor 1.
                     report.AddNewSubCategory(string.Format(CultureInfo.CurrentCulture, Properties.Resources.ReportGroupPanelModuleSubcategoryTempX, idx + 1));
 
-                    if (!NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.ErrValue, panelNumber, moduleNumber, idx, out bool errValue))
+                    if (!NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Alarm, panelNumber, moduleNumber, idx, out bool errValue))
                     {
                         // An unreadable error flag is treated as no error, so the temperature is
                         // shown as valid.
@@ -589,7 +589,7 @@ namespace VALVINOR.Hmi.Report.Library
                     report.CloseItem();
 
                     // Temperature state
-                    NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.TemperatureState, panelNumber, moduleNumber, idx, out TemperatureState state);
+                    NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.State, panelNumber, moduleNumber, idx, out TemperatureState state);
                     report.OpenNewItem(name: Properties.Resources.ReportGroupItemTempStateName, description: Properties.Resources.ReportGroupItemTempStateDesc);
                     // The error flag is taken from the current-temperature read and also marks the
                     // state item.
@@ -597,7 +597,7 @@ namespace VALVINOR.Hmi.Report.Library
                     report.CloseItem();
 
                     // Temperature log information
-                    if (NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.TemperatureLog, panelNumber, moduleNumber, idx, out TemperatureLog log))
+                    if (NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Log, panelNumber, moduleNumber, idx, out TemperatureLog log))
                     {
                         // Maximum temperature
                         report.OpenNewItem(name: Properties.Resources.ReportGroupItemTempMaxName, description: Properties.Resources.ReportGroupItemTempMaxDesc);
@@ -694,7 +694,7 @@ namespace VALVINOR.Hmi.Report.Library
         private void UsbEnableStates()
         {
             // Write usb enable states if ADI supports them
-            if (NativeMethods.AdiGetHardwareValue(HardwareValue.UsbId0Enabled, out bool value))
+            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelUsb0Enable, out bool value))
             {
                 report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryUsbEnableStates);
 
@@ -702,28 +702,28 @@ namespace VALVINOR.Hmi.Report.Library
                 report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
                 report.CloseItem();
 
-                if (NativeMethods.AdiGetHardwareValue(HardwareValue.UsbId1Enabled, out value))
+                if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelUsb1Enable, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemUsb1StateName);
                     report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
                     report.CloseItem();
                 }
 
-                if (NativeMethods.AdiGetHardwareValue(HardwareValue.UsbId2Enabled, out value))
+                if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelUsb2Enable, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemUsb2StateName);
                     report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
                     report.CloseItem();
                 }
 
-                if (NativeMethods.AdiGetHardwareValue(HardwareValue.UsbId3Enabled, out value))
+                if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelUsb3Enable, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemUsb3StateName);
                     report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
                     report.CloseItem();
                 }
 
-                if (NativeMethods.AdiGetHardwareValue(HardwareValue.UsbId4Enabled, out value))
+                if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelUsb4Enable, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemUsb4StateName);
                     report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
@@ -744,7 +744,7 @@ namespace VALVINOR.Hmi.Report.Library
             short width, height;
             // The resolution must have both width and height. Either one failing takes the error
             // path.
-            if (NativeMethods.AdiGetFactoryValue(FactoryValue.MaxPanelWidth, out width) && NativeMethods.AdiGetFactoryValue(FactoryValue.MaxPanelHeight, out height))
+            if (NativeMethods.AdiGetFactoryValue(FactoryValue.DisplayHorizontalResolution, out width) && NativeMethods.AdiGetFactoryValue(FactoryValue.DisplayVerticalResolution, out height))
             {
                 report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryDisplaySettings);
 
@@ -816,7 +816,7 @@ namespace VALVINOR.Hmi.Report.Library
                 if (!isAutomatic)
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemEqualizerAutoName, description: Properties.Resources.ReportGroupPanelModuleItemEqualizerAutoDesc);
-                    if (NativeMethods.AdiGetHardwareValue(HardwareValue.DisplayEqualizerAuto, out value))
+                    if (NativeMethods.AdiGetHardwareValue(HardwareValue.DisplayEqualizerAutoValue, out value))
                     {
                         report.WriteItemResult(value.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                     }
@@ -986,7 +986,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // Receiver information.
             // Firmware version.
-            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.Sdl4FpgaVersionRev, out string firmware))
+            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.PanelHdbtVersion, out string firmware))
             {
                 // The receiver section exists only when its firmware version can be read. Each MSE
                 // value after that is optional.
@@ -998,7 +998,7 @@ namespace VALVINOR.Hmi.Report.Library
                 report.CloseItem();
 
                 // Receiver MSE-A.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4RecvMsea, out float value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.PanelHdbtMseA, out float value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMseaName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
@@ -1006,7 +1006,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Receiver MSE-B.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4RecvMseb, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.PanelHdbtMseB, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMsebName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
@@ -1014,7 +1014,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Receiver MSE-C.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4RecvMsec, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.PanelHdbtMseC, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMsecName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
@@ -1022,7 +1022,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Receiver MSE-D.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4RecvMsed, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.PanelHdbtMseD, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMsedName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
@@ -1030,7 +1030,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Receiver retrain.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4RecvRetrain, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.PanelHdbtRetransmissionRate, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtRtrName);
                     // The retrain value is written as a plain number, not as decibels.
@@ -1041,7 +1041,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // Transmitter information.
             // Firmware version.
-            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.Sdl4FpgaVersionTrans, out firmware))
+            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.HdbtVersion, out firmware))
             {
                 // Without a receiver section, the transmitter opens the SDL4 category itself.
                 // Otherwise it adds a subcategory to the existing one.
@@ -1059,7 +1059,7 @@ namespace VALVINOR.Hmi.Report.Library
                 report.CloseItem();
 
                 // Transmitter MSE-A.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4TransMsea, out float value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HdbtMseA, out float value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMseaName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
@@ -1067,7 +1067,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Transmitter MSE-B.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4TransMseb, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HdbtMseB, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMsebName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
@@ -1075,7 +1075,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Transmitter MSE-C.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4TransMsec, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HdbtMseC, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMsecName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
@@ -1083,7 +1083,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Transmitter MSE-D.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4TransMsed, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HdbtMseD, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMsedName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
@@ -1091,7 +1091,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Transmitter MAX-EA.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4TransMaxea, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HdbtMaxErrorA, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMaxeaName);
                     // MAX-E values are written as plain numbers, unlike the MSE values, which are
@@ -1101,7 +1101,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Transmitter MAX-EB.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4TransMaxeb, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HdbtMaxErrorB, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMaxebName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
@@ -1109,7 +1109,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Transmitter MAX-EC.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4TransMaxec, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HdbtMaxErrorC, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMaxecName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
@@ -1117,7 +1117,7 @@ namespace VALVINOR.Hmi.Report.Library
                 }
 
                 // Transmitter MAX-ED.
-                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.Sdl4TransMaxed, out value))
+                if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HdbtMaxErrorD, out value))
                 {
                     report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemHdbtMaxedName);
                     report.WriteItemResult(value.ToString("F2", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);

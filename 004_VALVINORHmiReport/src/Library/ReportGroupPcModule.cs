@@ -41,7 +41,7 @@ namespace VALVINOR.Hmi.Report.Library
             {
                 // A failed device type read and a default device type are both treated as "no
                 // hardware", and the report section is skipped without an error entry.
-                if (!NativeMethods.AdiGetDeviceType(ref deviceType) || deviceType == default(DeviceType))
+                if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == default(DeviceType))
                 {
                     return;
                 }
@@ -55,7 +55,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // A failed presence read counts as "not present", so the module is skipped rather than
             // reported with errors.
-            if (!NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.IsPresent, this.moduleNumber, 0, out var hardwareOk))
+            if (!NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.Present, this.moduleNumber, 0, out var hardwareOk))
             {
                 hardwareOk = false;
             }
@@ -81,7 +81,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // The ready relay category is added only when the relay read succeeds. A failed read
             // leaves the category out instead of flagging an error.
-            if (NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.ReadyRelay, this.moduleNumber, 0, out var readyRelayTriggered))
+            if (NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.RdyState, this.moduleNumber, 0, out var readyRelayTriggered))
             {
                 this.report.AddNewCategory(Resources.ReportGroupPcModuleCategoryReadyRelay, null);
                 this.report.OpenNewItem(Resources.ReportGroupPcModuleItemReadyStateName, Resources.ReportGroupPcModuleItemReadyStateDesc);
@@ -98,7 +98,7 @@ namespace VALVINOR.Hmi.Report.Library
         {
             // The FPGA category and all of its items depend on the type read. If that read fails,
             // the whole category is omitted rather than shown with failures.
-            if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.Type, this.moduleNumber, 0, out string fpgaId))
+            if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.Id, this.moduleNumber, 0, out string fpgaId))
             {
                 this.report.AddNewCategory(Resources.ReportGroupPcModuleCategoryFpga, null);
                 this.report.OpenNewItem(Resources.ReportGroupItemFpgaIdName, null);
@@ -130,7 +130,7 @@ namespace VALVINOR.Hmi.Report.Library
                 this.report.CloseItem();
 
                 this.report.OpenNewItem(Resources.ReportGroupItemFpgaCrcStateName, null);
-                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.CrcState, this.moduleNumber, 0, out bool crcState))
+                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.CrcInfo, this.moduleNumber, 0, out bool crcState))
                 {
                     // A true CRC state means a CRC error. That is why it selects both the error
                     // text and the Failed flag.
@@ -143,7 +143,7 @@ namespace VALVINOR.Hmi.Report.Library
                 this.report.CloseItem();
 
                 this.report.OpenNewItem(Resources.ReportGroupItemFpgaUpdateCntName, null);
-                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.UpdateCount, this.moduleNumber, 0, out int updateCount))
+                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.BootCounter, this.moduleNumber, 0, out int updateCount))
                 {
                     this.report.WriteItemResult(updateCount.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
                 }
@@ -162,7 +162,7 @@ namespace VALVINOR.Hmi.Report.Library
         private void FactorySettings()
         {
             this.report.OpenNewItem(Resources.ReportGroupItemVersionName, null);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacDataVer, this.moduleNumber, 0, out string dataVersion))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.SettingsVersion, this.moduleNumber, 0, out string dataVersion))
             {
                 this.report.WriteItemResult(dataVersion, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
@@ -177,7 +177,7 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.CloseItem();
 
             this.report.OpenNewItem(Resources.ReportGroupItemModelNrName, null);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacModelNumber, this.moduleNumber, 0, out string modelNumber))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ModelNumber, this.moduleNumber, 0, out string modelNumber))
             {
                 this.report.WriteItemResult(modelNumber, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
@@ -188,7 +188,7 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.CloseItem();
 
             this.report.OpenNewItem(Resources.ReportGroupItemSerNrName, null);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacSerialNumber, this.moduleNumber, 0, out string serialNumber))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.SerialNumber, this.moduleNumber, 0, out string serialNumber))
             {
                 this.report.WriteItemResult(serialNumber, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
@@ -199,7 +199,7 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.CloseItem();
 
             this.report.OpenNewItem(Resources.ReportGroupItemHwRevName, null);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacHwRev, this.moduleNumber, 0, out string hwRevision))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.HardwareRevision, this.moduleNumber, 0, out string hwRevision))
             {
                 this.report.WriteItemResult(hwRevision, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
@@ -210,7 +210,7 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.CloseItem();
 
             this.report.OpenNewItem(Resources.ReportGroupItemVendorIdName, Resources.ReportGroupItemVendorIdDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacVendorId, this.moduleNumber, 0, out uint vendorId))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.VendorId, this.moduleNumber, 0, out uint vendorId))
             {
                 // X8 pads to eight hex digits, so 0x1A is shown as 0000001A. The component IDs
                 // below use X4 and give four digits.
@@ -223,7 +223,7 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.CloseItem();
 
             this.report.OpenNewItem(Resources.ReportGroupItemDeviceIdName, null);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacDeviceId, this.moduleNumber, 0, out uint deviceId))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.DeviceId, this.moduleNumber, 0, out uint deviceId))
             {
                 this.report.WriteItemResult(deviceId.ToString("X8", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
@@ -234,7 +234,7 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.CloseItem();
 
             this.report.OpenNewItem(Resources.ReportGroupItemCompIdName, Resources.ReportGroupItemCompIdDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacComponentId, this.moduleNumber, 0, out ushort componentId))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.CompatibilityId, this.moduleNumber, 0, out ushort componentId))
             {
                 this.report.WriteItemResult(componentId.ToString("X4", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
@@ -245,7 +245,7 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.CloseItem();
 
             this.report.OpenNewItem(Resources.ReportGroupItemParIdName, Resources.ReportGroupItemParIdDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacParId, this.moduleNumber, 0, out uint parId))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ParentDeviceId, this.moduleNumber, 0, out uint parId))
             {
                 this.report.WriteItemResult(parId.ToString("X8", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
@@ -256,7 +256,7 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.CloseItem();
 
             this.report.OpenNewItem(Resources.ReportGroupItemParCompIdName, Resources.ReportGroupItemParCompIdDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacParComponentId, this.moduleNumber, 0, out componentId))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ParentCompatibilityId, this.moduleNumber, 0, out componentId))
             {
                 this.report.WriteItemResult(componentId.ToString("X4", CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
@@ -269,13 +269,13 @@ namespace VALVINOR.Hmi.Report.Library
             this.report.OpenNewItem(Resources.ReportGroupItemRawDataName, Resources.ReportGroupItemRawDataDesc);
             // The raw data size is read into the ushort componentId variable. The buffer therefore
             // holds at most 65535 bytes, and a size of 0 gives an empty array.
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacRawDataSize, this.moduleNumber, 0, out componentId))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.SettingsSize, this.moduleNumber, 0, out componentId))
             {
                 var rawData = new byte[componentId];
 
                 // The size must be read before the data, because the native call fills a buffer
                 // whose length comes from that size.
-                if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.FacRawData, this.moduleNumber, 0, rawData))
+                if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.Settings, this.moduleNumber, 0, rawData))
                 {
                     this.report.WriteItemResult(ReportGroup.ConvertToHex(rawData, true), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
                 }
@@ -305,7 +305,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             for (var i = (byte)0; i < 4; i++)
             {
-                if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.Cycles, this.moduleNumber, i, out uint cycles))
+                if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnCycles, this.moduleNumber, i, out uint cycles))
                 {
                     if (!isUsed)
                     {
@@ -332,7 +332,7 @@ namespace VALVINOR.Hmi.Report.Library
 
                     // Hours are read only after the cycle count for the same channel was read
                     // successfully. If the cycle read fails, that channel reports nothing.
-                    if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.Hours, this.moduleNumber, i, out float hours))
+                    if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnHours, this.moduleNumber, i, out float hours))
                     {
                         // This check can never create the category here, because the cycle branch
                         // above has already set isUsed. It only keeps this block independent of
@@ -376,7 +376,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             for (i = 0; i < 4; i++)
             {
-                if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.SpeedActual, this.moduleNumber, i, out short speed))
+                if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Speed, this.moduleNumber, i, out short speed))
                 {
                     if (!isUsed)
                     {
@@ -389,7 +389,7 @@ namespace VALVINOR.Hmi.Report.Library
 
                     // If the limit violation read fails, the fan is treated as not too slow, so
                     // neither its speed nor its state is flagged.
-                    if (!NativeMethods.AdiGetModuleFanValue(ModuleFanValue.SpeedLimitViolation, this.moduleNumber, i, out bool tooSlowState))
+                    if (!NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Alarm, this.moduleNumber, i, out bool tooSlowState))
                     {
                         tooSlowState = false;
                     }
@@ -404,7 +404,7 @@ namespace VALVINOR.Hmi.Report.Library
                     this.report.WriteItemResult(GetFanStateName(state), tooSlowState ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                     this.report.CloseItem();
 
-                    if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.StateLog, this.moduleNumber, i, out FanLog log))
+                    if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Log, this.moduleNumber, i, out FanLog log))
                     {
                         // The fan log reuses the general power-on labels for its cycle and hour
                         // counts.
@@ -461,7 +461,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             for (i = 0; i < 4; i++)
             {
-                if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Temp, this.moduleNumber, i, out float temp))
+                if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Temperature, this.moduleNumber, i, out float temp))
                 {
                     if (!isUsed)
                     {
@@ -473,7 +473,7 @@ namespace VALVINOR.Hmi.Report.Library
 
                     // If the limit violation read fails, the sensor is treated as not too hot, so
                     // its value and state are not flagged.
-                    if (!NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.TempLimitViolation, this.moduleNumber, i, out bool tooHotState))
+                    if (!NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Alarm, this.moduleNumber, i, out bool tooHotState))
                     {
                         tooHotState = false;
                     }
@@ -487,7 +487,7 @@ namespace VALVINOR.Hmi.Report.Library
                     this.report.WriteItemResult(GetTemperatureStateName(state), tooHotState ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                     this.report.CloseItem();
 
-                    if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.StateLog, this.moduleNumber, i, out TemperatureLog log))
+                    if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Log, this.moduleNumber, i, out TemperatureLog log))
                     {
                         this.report.OpenNewItem(Resources.ReportGroupItemTempMaxName, Resources.ReportGroupItemTempMaxDesc);
                         // Logged temperatures are in quarter degrees, so 98 is shown as 24.50.

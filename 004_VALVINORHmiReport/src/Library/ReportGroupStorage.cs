@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Management;
 using System.Text;
+using VALVINOR.Adi.Service;
 using VALVINOR.Hmi.Report.Library.Properties;
 
 namespace VALVINOR.Hmi.Report.Library

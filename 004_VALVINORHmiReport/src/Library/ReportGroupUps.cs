@@ -49,7 +49,7 @@ namespace VALVINOR.Hmi.Report.Library
       {
         // A zero device type is treated like a failed call, so the whole group is skipped rather
         // than reporting errors.
-        if (!NativeMethods.AdiGetDeviceType(ref deviceType) || (deviceType == 0))
+        if (!NativeMethods.AdiGetDeviceType(out deviceType) || (deviceType == 0))
         {
           return;
         }
@@ -60,14 +60,14 @@ namespace VALVINOR.Hmi.Report.Library
       }
 
       // Rack mount systems and systems without a UPS get no UPS group.
-      if (!NativeMethods.AdiGetHardwareValue(HardwareValue.SystemHasUpsNotRackMount, out bool value) || !value)
+      if (!NativeMethods.AdiGetHardwareValue(HardwareValue.UpsDetected, out bool value) || !value)
       {
         return;
       }
 
       // Only a UPS that supports monitoring and notification can deliver the values below, so
       // anything else is skipped.
-      if (!NativeMethods.AdiGetHardwareValue(HardwareValue.SystemUpsSupportsMonitoringAndNotification, out value) || !value)
+      if (!NativeMethods.AdiGetHardwareValue(HardwareValue.UpsLinked, out value) || !value)
       {
         return;
       }
@@ -107,7 +107,7 @@ namespace VALVINOR.Hmi.Report.Library
       // of the flag list.
       UpsStatus status = 0;
 
-      if (NativeMethods.AdiGetHardwareValue(HardwareValue.SystemUpsStatus, ref status))
+      if (NativeMethods.AdiGetHardwareValue(HardwareValue.UpsStatus, out status))
       {
         report.OpenNewItem(Resources.ReportGroupUpsItemPowerOkName);
 
@@ -139,7 +139,7 @@ namespace VALVINOR.Hmi.Report.Library
 
         report.OpenNewItem(Resources.ReportGroupUpsItemLowBatName);
 
-        if (status.HasFlag(UpsStatus.LowBatteryAlarm))
+        if (status.HasFlag(UpsStatus.LowBatteryLevel))
         {
           report.WriteItemResult(Resources.Yes, ReportWriter.ErrorValue.SensorAlarm, ReportWriter.ItemFormat.YesNo);
         }
@@ -152,7 +152,7 @@ namespace VALVINOR.Hmi.Report.Library
 
         report.OpenNewItem(Resources.ReportGroupUpsItemBatFailName);
 
-        if (status.HasFlag(UpsStatus.BadBattery))
+        if (status.HasFlag(UpsStatus.BatteryFailure))
         {
           report.WriteItemResult(Resources.Yes, ReportWriter.ErrorValue.SensorAlarm, ReportWriter.ItemFormat.YesNo);
         }
@@ -165,7 +165,7 @@ namespace VALVINOR.Hmi.Report.Library
 
         report.OpenNewItem(Resources.ReportGroupUpsItemBatSetFailName);
 
-        if (status.HasFlag(UpsStatus.BatteryNotConnected))
+        if (status.HasFlag(UpsStatus.BatterySettingsFailure))
         {
           report.WriteItemResult(Resources.Yes, ReportWriter.ErrorValue.SensorAlarm, ReportWriter.ItemFormat.YesNo);
         }
@@ -178,7 +178,7 @@ namespace VALVINOR.Hmi.Report.Library
 
         report.OpenNewItem(Resources.ReportGroupUpsItemBatPolRevName);
 
-        if (status.HasFlag(UpsStatus.BatteryPolarityReverse))
+        if (status.HasFlag(UpsStatus.BatteryPolarityReversed))
         {
           report.WriteItemResult(Resources.Yes, ReportWriter.ErrorValue.SensorAlarm, ReportWriter.ItemFormat.YesNo);
         }
@@ -191,7 +191,7 @@ namespace VALVINOR.Hmi.Report.Library
 
         report.OpenNewItem(Resources.ReportGroupUpsItemFsetFailName);
 
-        if (status.HasFlag(UpsStatus.FansStopped))
+        if (status.HasFlag(UpsStatus.FactorySettingsFailure))
         {
           report.WriteItemResult(Resources.Yes, ReportWriter.ErrorValue.SensorAlarm, ReportWriter.ItemFormat.YesNo);
         }
@@ -206,7 +206,7 @@ namespace VALVINOR.Hmi.Report.Library
 
         // Unsaved user settings are reported but never raise an alarm, unlike every other set
         // flag.
-        if (status.HasFlag(UpsStatus.UserSettingsNotSaved))
+        if (status.HasFlag(UpsStatus.UserSettingsFailure))
         {
           report.WriteItemResult(Resources.Yes, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
         }
@@ -219,7 +219,7 @@ namespace VALVINOR.Hmi.Report.Library
 
         report.OpenNewItem(Resources.ReportGroupUpsItemOverCurrentAlarmName);
 
-        if (status.HasFlag(UpsStatus.OverCurrentAlarm))
+        if (status.HasFlag(UpsStatus.OverCurrent))
         {
           report.WriteItemResult(Resources.Yes, ReportWriter.ErrorValue.SensorAlarm, ReportWriter.ItemFormat.YesNo);
         }
@@ -232,7 +232,7 @@ namespace VALVINOR.Hmi.Report.Library
 
         report.OpenNewItem(Resources.ReportGroupUpsItemBatTempAlarmName);
 
-        if (status.HasFlag(UpsStatus.BatteryTemperatureAlarm))
+        if (status.HasFlag(UpsStatus.BatteryTemperatureExceeded))
         {
           report.WriteItemResult(Resources.Yes, ReportWriter.ErrorValue.SensorAlarm, ReportWriter.ItemFormat.YesNo);
         }
@@ -263,7 +263,7 @@ namespace VALVINOR.Hmi.Report.Library
       report.OpenNewItem(Resources.ReportGroupUpsItemLowBatTimeName);
 
       // The low battery time is read as a short and written in seconds.
-      if (NativeMethods.AdiGetHardwareValue(HardwareValue.SystemUpsBatteryLowTime, out short value))
+      if (NativeMethods.AdiGetHardwareValue(HardwareValue.UpsLowBatShutdownTime, out short value))
       {
         report.WriteItemResult(value.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No,
                                ReportWriter.ItemFormat.Seconds);
@@ -348,12 +348,12 @@ namespace VALVINOR.Hmi.Report.Library
     {
       report.OpenNewItem(Resources.ReportGroupUpsItemBatTempName);
 
-      if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.ActualTemperature,
+      if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Temperature,
                                                      ModuleNumber.Cmos, 0, out float value))
       {
         // If the error flag cannot be read, the temperature is still written, just without an
         // alarm.
-        if (!NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.TemperatureError,
+        if (!NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Alarm,
                                                         ModuleNumber.Cmos, 0, out bool error))
         {
           error = false;
@@ -381,7 +381,7 @@ namespace VALVINOR.Hmi.Report.Library
     {
       report.OpenNewItem(Resources.ReportGroupUpsItemBatCurrentName);
 
-      if (NativeMethods.AdiGetHardwareValue(HardwareValue.SystemUpsNonVolatileBatteryCurrent, out int value))
+      if (NativeMethods.AdiGetHardwareValue(HardwareValue.UpsBatteryCurrent, out int value))
       {
         // The native value is in milliamperes: 1250 becomes "1.250 A".
         report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0:F3}", value / 1000f),
@@ -404,7 +404,7 @@ namespace VALVINOR.Hmi.Report.Library
     {
       report.OpenNewItem(Resources.ReportGroupUpsItemBatVoltName);
 
-      if (NativeMethods.AdiGetHardwareValue(HardwareValue.SystemUpsNonVolatileBatteryVoltage, out int value))
+      if (NativeMethods.AdiGetHardwareValue(HardwareValue.UpsBatteryVoltage, out int value))
       {
         // The native value is in millivolts: 13600 becomes "13.600 V".
         report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0:F3}", value / 1000f),
@@ -429,7 +429,7 @@ namespace VALVINOR.Hmi.Report.Library
       // on-battery cycles.
       report.OpenNewItem(Resources.ReportGroupItemOnBatCyclesName, Resources.ReportGroupItemOnBatCyclesDesc);
 
-      if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.BatteryBackedupTimeAccumulation,
+      if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnCycles,
                                                     ModuleNumber.Cmos, 3, out uint value))
       {
         report.WriteItemResult(value.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No,
@@ -445,7 +445,7 @@ namespace VALVINOR.Hmi.Report.Library
 
       report.OpenNewItem(Resources.ReportGroupItemOnBatHoursName, Resources.ReportGroupItemOnBatHoursDesc);
 
-      if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.BatteryActiveTime, ModuleNumber.Cmos, 3,
+      if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnHours, ModuleNumber.Cmos, 3,
                                                     out float hours))
       {
         // Fractional hours are split into whole hours and minutes: 2.5 gives "2h 30min". The

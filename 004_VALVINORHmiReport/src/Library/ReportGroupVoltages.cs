@@ -52,7 +52,7 @@ namespace VALVINOR.Hmi.Report.Library
       {
         // Without a supported device type or the native library, no voltage group is written at
         // all.
-        if (!NativeMethods.AdiGetDeviceType(ref deviceType) || (deviceType == 0))
+        if (!NativeMethods.AdiGetDeviceType(out deviceType) || (deviceType == 0))
         {
           return;
         }
@@ -66,7 +66,7 @@ namespace VALVINOR.Hmi.Report.Library
 
       report.OpenNewItem(Resources.ReportGroupVoltagesItemCmosVoltageName);
 
-      if (NativeMethods.AdiGetVoltage(VoltageValue.CmosBattery, out int value))
+      if (NativeMethods.AdiGetVoltage(VoltageValue.Battery, out int value))
       {
         // Millivolts to volts with two decimals: 3012 becomes "3.01 V".
         report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0:F2}", value / 1000f), ReportWriter.ErrorValue.No,
@@ -90,7 +90,7 @@ namespace VALVINOR.Hmi.Report.Library
 
       // The CMOS battery state is written as its enum name; only an invalid parameter counts as
       // not available here.
-      if (NativeMethods.AdiGetHardwareValue(HardwareValue.SystemCmosBatteryState, ref cmosBatteryState))
+      if (NativeMethods.AdiGetHardwareValue(HardwareValue.BatteryState, out cmosBatteryState))
       {
         report.WriteItemResult(cmosBatteryState.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
       }
@@ -108,7 +108,7 @@ namespace VALVINOR.Hmi.Report.Library
 
       report.OpenNewItem(Resources.ReportGroupVoltagesItemVinName);
 
-      if (NativeMethods.AdiGetVoltage(VoltageValue.Pci, out value))
+      if (NativeMethods.AdiGetVoltage(VoltageValue.VoltageIn, out value))
       {
         report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0:F2}", value / 1000f), ReportWriter.ErrorValue.No,
                               ReportWriter.ItemFormat.Volt);
@@ -128,7 +128,7 @@ namespace VALVINOR.Hmi.Report.Library
 
       report.OpenNewItem(Resources.ReportGroupVoltagesItemPowerName);
 
-      if (NativeMethods.AdiGetVoltage(VoltageValue.PowerSupply, out value))
+      if (NativeMethods.AdiGetVoltage(VoltageValue.CpuPower, out value))
       {
         // This value is divided like a voltage but labelled in watts.
         report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0:F2}", value / 1000f), ReportWriter.ErrorValue.No,

@@ -61,7 +61,7 @@ namespace VALVINOR.Hmi.Report.Library
       {
         // "Not supported" remains when the native library is missing; "Unknown" means the library
         // is present but the call failed.
-        if (!VALVINOR.Adi.Interop.NativeMethods.AdiGetHardwareValue(HardwareValue.SystemProductName, out deviceName))
+        if (!VALVINOR.Adi.Interop.NativeMethods.AdiGetHardwareValue(HardwareValue.DeviceType, out deviceName))
         {
           deviceName = "Unknown";
         }
