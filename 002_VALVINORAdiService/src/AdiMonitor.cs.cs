@@ -8,7 +8,7 @@ namespace VALVINOR.Adi.Service
     /// <summary>
     /// Tracks per-sensor alarm state across cycles so that only changes reach the event log;
     /// CheckPcModules and CheckCmosBattery run on one task and CheckPanelModules on another, all
-    /// sharing alarmList, which is not synchronized.
+    /// sharing alarmList, so each use of it takes its lock.
     /// </summary>
     public class AdiMonitor : IDisposable
     {
@@ -92,13 +92,16 @@ namespace VALVINOR.Adi.Service
                         // One alarm per module and item pair; updating through AlarmState only
                         // logs when the value changes, while a new entry logs its initial state
                         // once in the constructor.
-                        if (alarmList.Find(x => x is PcAlarm && (x as PcAlarm)?.ModuleNumber == moduleNumber && (x as PcAlarm)?.ItemNumber == itemNumber) is PcAlarm pcAlarm)
+                        lock (alarmList)
                         {
-                            pcAlarm.AlarmState = tempAlarm;
-                        }
-                        else
-                        {
-                            alarmList.Add(new PcAlarm(moduleNumber, itemNumber, tempAlarm));
+                            if (alarmList.Find(x => x is PcAlarm && (x as PcAlarm)?.ModuleNumber == moduleNumber && (x as PcAlarm)?.ItemNumber == itemNumber) is PcAlarm pcAlarm)
+                            {
+                                pcAlarm.AlarmState = tempAlarm;
+                            }
+                            else
+                            {
+                                alarmList.Add(new PcAlarm(moduleNumber, itemNumber, tempAlarm));
+                            }
                         }
                     }
 
@@ -112,13 +115,16 @@ namespace VALVINOR.Adi.Service
                     {
                         // Fan alarms are looked up separately from temperature alarms, so the same
                         // module and item can hold one of each.
-                        if (alarmList.Find(x => x is FanAlarm && (x as FanAlarm)?.ModuleNumber == moduleNumber && (x as FanAlarm)?.ItemNumber == itemNumber) is FanAlarm fan)
+                        lock (alarmList)
                         {
-                            fan.AlarmState = fanAlarm;
-                        }
-                        else
-                        {
-                            alarmList.Add(new FanAlarm(moduleNumber, itemNumber, fanAlarm));
+                            if (alarmList.Find(x => x is FanAlarm && (x as FanAlarm)?.ModuleNumber == moduleNumber && (x as FanAlarm)?.ItemNumber == itemNumber) is FanAlarm fan)
+                            {
+                                fan.AlarmState = fanAlarm;
+                            }
+                            else
+                            {
+                                alarmList.Add(new FanAlarm(moduleNumber, itemNumber, fanAlarm));
+                            }
                         }
                     }
                 }
@@ -181,13 +187,16 @@ namespace VALVINOR.Adi.Service
                                     if (settings.MonitorPanelTemperatures &&
                                         NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Alarm, panelNumber, moduleNumber, itemNumber, out bool tempAlarm))
                                     {
-                                        if (alarmList.Find(x => x is PanelAlarm && (x as PanelAlarm)?.PanelNumber == panelNumber && (x as PanelAlarm)?.PanelModuleNumber == moduleNumber && (x as PanelAlarm)?.ItemNumber == itemNumber) is PanelAlarm panelAlarm)
+                                        lock (alarmList)
                                         {
-                                            panelAlarm.AlarmState = tempAlarm;
-                                        }
-                                        else
-                                        {
-                                            alarmList.Add(new PanelAlarm(panelNumber, moduleNumber, itemNumber, tempAlarm));
+                                            if (alarmList.Find(x => x is PanelAlarm && (x as PanelAlarm)?.PanelNumber == panelNumber && (x as PanelAlarm)?.PanelModuleNumber == moduleNumber && (x as PanelAlarm)?.ItemNumber == itemNumber) is PanelAlarm panelAlarm)
+                                            {
+                                                panelAlarm.AlarmState = tempAlarm;
+                                            }
+                                            else
+                                            {
+                                                alarmList.Add(new PanelAlarm(panelNumber, moduleNumber, itemNumber, tempAlarm));
+                                            }
                                         }
                                     }
                                 }
@@ -230,8 +239,9 @@ namespace VALVINOR.Adi.Service
 
             if (NativeMethods.AdiGetHardwareValue(HardwareValue.UpsStatus, out UpsStatus upsStatus))
             {
-                // Only battery overcurrent raises the alarm; every other UPS status counts as OK.
-                bool upsAlarm = upsStatus == UpsStatus.OverCurrent;
+                // Only the battery overcurrent bit raises the alarm, whatever other status bits
+                // come with it; every other UPS status counts as OK.
+                bool upsAlarm = upsStatus.HasFlag(UpsStatus.OverCurrent);
                 if (lastUpsAlarm != upsAlarm)
                 {
                     if (upsAlarm)
@@ -256,7 +266,10 @@ namespace VALVINOR.Adi.Service
             {
                 // Flags are recomputed from the whole list each cycle, so any one active sensor
                 // sets the shared flag.
-                alarms.TemperatureAlarm = alarmList.Where(x => x is PcAlarm && x.AlarmState).Any();
+                lock (alarmList)
+                {
+                    alarms.TemperatureAlarm = alarmList.Where(x => x is PcAlarm && x.AlarmState).Any();
+                }
             }
             else
             {
@@ -265,7 +278,10 @@ namespace VALVINOR.Adi.Service
 
             if (settings.MonitorPcFans)
             {
-                alarms.FanAlarm = alarmList.Where(x => x is FanAlarm && x.AlarmState).Any();
+                lock (alarmList)
+                {
+                    alarms.FanAlarm = alarmList.Where(x => x is FanAlarm && x.AlarmState).Any();
+                }
             }
             else
             {
@@ -290,7 +306,10 @@ namespace VALVINOR.Adi.Service
         {
             if (settings.MonitorPanelTemperatures)
             {
-                alarms.PanelTemperatureAlarm = alarmList.Where(x => x is PanelAlarm && x.AlarmState).Any();
+                lock (alarmList)
+                {
+                    alarms.PanelTemperatureAlarm = alarmList.Where(x => x is PanelAlarm && x.AlarmState).Any();
+                }
             }
             else
             {

@@ -57,10 +57,23 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
     static void WaitFor(Func<bool> condition) =>
         Assert.True(SpinWait.SpinUntil(condition, 10000), "not picked up within 10 s");
 
-    static void SetFile(string path, string content)
-    {
-        if (content == null) File.Delete(path); else File.WriteAllText(path, content);
-    }
+    // The service's watcher may still be reading the earlier version (with FileShare.Read): the
+    // write can fail, or be read half-written and never again. So it is written until it is seen;
+    // a deletion is made again by creating the file first.
+    static void SetFile(string path, string content, Func<bool> seen) =>
+        WaitFor(() =>
+        {
+            try
+            {
+                File.WriteAllText(path, content ?? "");
+                if (content == null) File.Delete(path);
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            return SpinWait.SpinUntil(seen, 1000);
+        });
 
     static void RaiseAllFlags()
     {
@@ -88,14 +101,11 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
     public void SettingsFollowTheFileAndFallBackToDefaults(string content, bool monitorEnable, uint cycleTime)
     {
         var settings = Settings.Instance;
-        SetFile(SettingsFile, "<SettingsData><MonitorEnable>true</MonitorEnable><CycleTime>9</CycleTime></SettingsData>");
-        WaitFor(() => settings.CycleTime == 9);
-        SetFile(SettingsFile, content);
-        WaitFor(() => settings.MonitorEnable == monitorEnable && settings.CycleTime == cycleTime);
+        SetFile(SettingsFile, "<SettingsData><MonitorEnable>true</MonitorEnable><CycleTime>9</CycleTime></SettingsData>", () => settings.CycleTime == 9);
+        SetFile(SettingsFile, content, () => settings.MonitorEnable == monitorEnable && settings.CycleTime == cycleTime);
         Assert.Equal(content == null || cycleTime == 1, settings.MonitorPcFans);
         Assert.Equal(10u, settings.PanelCycleTime);
-        SetFile(SettingsFile, null);
-        WaitFor(() => !settings.MonitorEnable);
+        SetFile(SettingsFile, null, () => !settings.MonitorEnable);
     }
 
     [Theory]
@@ -106,11 +116,9 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
     public void DataTransferActiveComesFromAdiIni(string content, bool active)
     {
         var settings = Settings.Instance;
-        SetFile(Ini, content);
+        SetFile(Ini, content, () => settings.DataTransferActive == active);
         Assert.Equal(active, new AdiConfigData().DataTransferActive);
-        WaitFor(() => settings.DataTransferActive == active);
-        SetFile(Ini, null);
-        WaitFor(() => !settings.DataTransferActive);
+        SetFile(Ini, null, () => !settings.DataTransferActive);
     }
 
     [Fact]
@@ -127,13 +135,15 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
         Assert.DoesNotContain(">true<", File.ReadAllText(AlarmsFile));
     }
 
-    // Under Mono an alarm ends the pass: its event log entry has an id above 65535.
+    // Under Mono an alarm ends the pass at its read: its event log entry has an id above 65535.
+    // The device line given overrides the healthy one.
     [Theory]
-    [InlineData("0", false)]
-    [InlineData("1", true)]
-    public void AdiMonitorPollsModulesBatteryUpsAndPanels(string cpuTemperatureAlarm, bool hostLimit)
+    [InlineData("AdiGetModuleTemperatureValue:1:11:0 = 0", false, "AdiGetHardwareValue:31")]
+    [InlineData("AdiGetModuleTemperatureValue:1:11:0 = 1", true, "AdiGetModuleName:11")]
+    [InlineData("AdiGetHardwareValue:31 = 257", true, "AdiGetHardwareValue:31")]   // UPS PowerOk and OverCurrent
+    public void AdiMonitorPollsModulesBatteryUpsAndPanels(string deviceLine, bool hostLimit, string lastPcCall)
     {
-        File.WriteAllText(Device, Healthy.Replace("AdiGetModuleTemperatureValue:1:11:0 = 0", "AdiGetModuleTemperatureValue:1:11:0 = " + cpuTemperatureAlarm));
+        File.WriteAllText(Device, Healthy + deviceLine + "\n");
         File.Delete(Trace);
         RaiseAllFlags();
         var monitor = new AdiMonitor();
@@ -144,7 +154,7 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
         var calls = File.ReadAllLines(Trace);
         Assert.Contains("AdiGetModuleTemperatureValue:1:11:0", calls);
         Assert.Contains("AdiGetPanelModuleTemperatureValue:1:0:0:0", calls);
-        Assert.Equal(!hostLimit, calls.Contains("AdiGetModuleFanValue:1:11:0") && calls.Contains("AdiGetHardwareValue:31"));
+        Assert.Equal(lastPcCall, calls.TakeWhile(x => !x.StartsWith("AdiSelectPanel")).Last());
         var written = File.ReadAllText(AlarmsFile);
         Assert.Contains("<PanelTemperatureAlarm>false", written);
         Assert.Contains("<TemperatureAlarm>" + (hostLimit ? "true" : "false"), written);
@@ -174,22 +184,19 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
     [Fact]
     public void ServiceRestoresDefaultsAndPollsUntilATransferOrStop()
     {
-        SetFile(SettingsFile, "<SettingsData><MonitorEnable>true</MonitorEnable></SettingsData>");
-        WaitFor(() => Settings.Instance.MonitorEnable);
+        SetFile(SettingsFile, "<SettingsData><MonitorEnable>true</MonitorEnable></SettingsData>", () => Settings.Instance.MonitorEnable);
         File.Delete(Trace);
         var service = new Service();
         service.Start();
         WaitFor(() => File.Exists(Trace) && File.ReadAllLines(Trace).Count(x => x == "AdiGetHardwareValue:37") >= 2);
         Assert.Contains("AdiRestoreDefaultSettings", File.ReadAllLines(Trace));
-        SetFile(Ini, "[General]\nDataTransferActive=1\n");
-        WaitFor(() => Settings.Instance.DataTransferActive);
+        SetFile(Ini, "[General]\nDataTransferActive=1\n", () => Settings.Instance.DataTransferActive);
         Thread.Sleep(300);
         var length = new FileInfo(Trace).Length;
         Thread.Sleep(1500);
         Assert.Equal(length, new FileInfo(Trace).Length);
         service.Halt();
-        SetFile(Ini, null);
-        SetFile(SettingsFile, null);
-        WaitFor(() => !Settings.Instance.DataTransferActive && !Settings.Instance.MonitorEnable);
+        SetFile(Ini, null, () => !Settings.Instance.DataTransferActive);
+        SetFile(SettingsFile, null, () => !Settings.Instance.MonitorEnable);
     }
 }
