@@ -2766,7 +2766,7 @@ namespace VALVINOR.Adi.Interop
 	}
 
 	/// <summary>
-	/// Module numbers are single bytes from 0x00 to 0x0D. The order is not by name: If3 is 0x03 and
+	/// Module numbers are single bytes from 0x00 to 0x0E. The order is not by name: If3 is 0x03 and
 	/// comes before If1 at 0x04. Never renumber to sort them.
 	/// </summary>
 	public enum ModuleNumber : byte

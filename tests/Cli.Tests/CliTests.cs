@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 
 namespace VALVINOR.Hmi.Report.Cli.Tests
@@ -16,6 +17,7 @@ namespace VALVINOR.Hmi.Report.Cli.Tests
         private static readonly string Repo = FindRepo();
         private static readonly string SampleDevice = Path.Combine(Repo, "stubs", "adi", "sample-device.txt");
         private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cli-" + Guid.NewGuid().ToString("N"))).FullName;
+        private string wmi = Path.Combine(Repo, "stubs", "wmi", "sample-wmi.xml");
 
         private static string FindRepo()
         {
@@ -33,7 +35,7 @@ namespace VALVINOR.Hmi.Report.Cli.Tests
             };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             psi.EnvironmentVariables["ADI_STANDIN"] = device;
-            psi.EnvironmentVariables["WMI_STANDIN"] = Path.Combine(Repo, "stubs", "wmi", "sample-wmi.xml");
+            psi.EnvironmentVariables["WMI_STANDIN"] = wmi;
             psi.EnvironmentVariables["PATH"] = Path.Combine(Repo, "stubs") + ":" + Environment.GetEnvironmentVariable("PATH");
             psi.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + Path.Combine(dir, "eventlog");
             psi.EnvironmentVariables["TMPDIR"] = dir;
@@ -57,9 +59,9 @@ namespace VALVINOR.Hmi.Report.Cli.Tests
             Assert.StartsWith("HMI Report CLI V1.0.0.0", output);
             Assert.Contains("Report created.", output);
             string report = File.ReadAllText(Path.Combine(dir, written));
-            // One value of each group: OS, general, BIOS, CPU, memory, storage, fan, UPS,
-            // voltages, DVI, a PC module and a panel module.
-            foreach (var value in new[] { "10.0.19044", "Line 3 operator keys", "R1.14", "Intel(R) Atom(TM) x6425E CPU @ 2.00GHz",
+            // One value of each group: OS, general, BIOS, CPU (with its module type), memory,
+            // storage, fan, UPS, voltages, DVI, a PC module and a panel module.
+            foreach (var value in new[] { "10.0.19044", "Line 3 operator keys", "R1.14", "Intel(R) Atom(TM) x6425E CPU @ 2.00GHz", "BDW",
                 "7.88", "S4VSNX0N123456", "3100", "24.100", "24.05", "1280x800", "D4A60181234", "D4A60199012" })
                 Assert.Contains(value, report);
             // The USB disk stands once, in the OS group's hardware list: the storage group's WHERE
@@ -67,6 +69,19 @@ namespace VALVINOR.Hmi.Report.Cli.Tests
             Assert.Single(report.Split(new[] { "4C530001230517115093" }, StringSplitOptions.None).Skip(1));
             if (written.EndsWith(".xml"))
                 Assert.Contains("xsl:stylesheet", File.ReadAllText(Path.Combine(dir, "report.xsl")));
+        }
+
+        [Fact]
+        public void WithoutIdeOrScsiDiskTheXmlReportHasNoStorageGroup()
+        {
+            var noDisks = XDocument.Load(wmi);
+            noDisks.Descendants("Win32_DiskDrive").Remove();
+            wmi = Path.Combine(dir, "wmi.xml");
+            noDisks.Save(wmi);
+            Assert.Equal(0, Run(SampleDevice, out _, "report.xml"));
+            var groups = XDocument.Load(Path.Combine(dir, "report.xml")).Root.Elements("Group").Select(g => g.Element("GroupName").Value);
+            Assert.DoesNotContain("Storage", groups);
+            Assert.Contains("Panel_Display unit", groups);
         }
 
         [Fact]

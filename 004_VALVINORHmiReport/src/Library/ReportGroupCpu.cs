@@ -97,9 +97,9 @@ namespace VALVINOR.Hmi.Report.Library
       {
        // board type
        report.OpenNewItem(Properties.Resources.ReportGroupCpuItemBoardTypeName, null);
-       if (NativeMethods.AdiGetHardwareValue(HardwareValue.CpuBoardType, out string valHardwareValue))
+       if (NativeMethods.AdiGetHardwareValue(HardwareValue.CpuBoardType, out CpuBoardType valHardwareValue))
        {
-        report.WriteItemResult(valHardwareValue, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+        report.WriteItemResult(valHardwareValue.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
        }
        else if(NativeMethods.AdiGetLastError() == 0x00000057)  // ERROR_INVALID_PARAMETER
        {

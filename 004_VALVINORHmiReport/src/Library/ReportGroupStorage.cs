@@ -67,8 +67,8 @@ namespace VALVINOR.Hmi.Report.Library
                         }
 
                         // The first drive found opens the report group, every later drive adds a
-                        // category to it; this keeps exactly one group even when no drives match,
-                        // since CloseGroup below runs unconditionally.
+                        // category to it; CloseGroup below closes the group only when one was
+                        // opened.
                         if (false == groupCreated)
                         {
                             report.AddNewGroup(Resources.ReportGroupStorageGroupName, Resources.ReportGroupStorageGroupDescription, modelNumber, Resources.ReportGroupStorageSubcategoryStorageInfo);
@@ -381,8 +381,12 @@ namespace VALVINOR.Hmi.Report.Library
                 }
             }
 
-            // Called even when no drive matched the query and no group was opened.
-            report.CloseGroup();
+            // Only a drive that matched the query opens the group; with none there is nothing to
+            // close.
+            if (true == groupCreated)
+            {
+                report.CloseGroup();
+            }
         }
 
         /// <summary>
