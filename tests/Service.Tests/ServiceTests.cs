@@ -14,6 +14,7 @@ public class ServiceTests
     static readonly string Dir = Path.Combine(Path.GetTempPath(), "service-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
     static readonly string SettingsFile = Path.Combine(Dir, "BrAdiSvcSettings.xml"), AlarmsFile = Path.Combine(Dir, "BrAdiSvcAlarms.xml");
     static readonly string Ini = Path.Combine(Dir, "ADI.ini"), Device = Path.Combine(Dir, "device.txt"), Trace = Path.Combine(Dir, "trace.txt"), Wmi = Path.Combine(Dir, "wmi.xml");
+    static readonly string Events = Path.Combine(Dir, "events.txt");
 
     // A device with PC module Cpu (11) item 0, CMOS battery good, UPS ok, panel 0 with module Panel item 0.
     const string Healthy = @"AdiRestoreDefaultSettings = 1
@@ -38,7 +39,7 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
         typeof(SettingsData).GetField("settingsFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, SettingsFile);
         typeof(AlarmsData).GetField("alarmsFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, AlarmsFile);
         typeof(AdiConfigData).GetField("configFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Ini);
-        Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(Dir, "eventlog"));
+        Environment.SetEnvironmentVariable("EVENTLOG_STANDIN", Events);
         Environment.SetEnvironmentVariable("ADI_STANDIN", Device);
         Environment.SetEnvironmentVariable("ADI_STANDIN_TRACE", Trace);
         Environment.SetEnvironmentVariable("WMI_STANDIN", Wmi);
@@ -135,43 +136,60 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
         Assert.DoesNotContain(">true<", File.ReadAllText(AlarmsFile));
     }
 
-    // Under Mono an alarm ends the pass at its read: its event log entry has an id above 65535.
-    // The device line given overrides the healthy one.
+    // The event log entries written since the file was deleted, without their time.
+    static string[] Entries() =>
+        File.Exists(Events) ? File.ReadAllLines(Events).Select(x => x.Split(new[] { '\t' }, 2)[1]).ToArray() : new string[0];
+
+    const string App = "Application\tADI System Service\t";
+
+    // The device line given overrides the healthy one; then the device is healthy again.
     [Theory]
-    [InlineData("AdiGetModuleTemperatureValue:1:11:0 = 0", false, "AdiGetHardwareValue:31")]
-    [InlineData("AdiGetModuleTemperatureValue:1:11:0 = 1", true, "AdiGetModuleName:11")]
-    [InlineData("AdiGetHardwareValue:31 = 257", true, "AdiGetHardwareValue:31")]   // UPS PowerOk and OverCurrent
-    public void AdiMonitorPollsModulesBatteryUpsAndPanels(string deviceLine, bool hostLimit, string lastPcCall)
+    [InlineData("AdiGetModuleTemperatureValue:1:11:0 = 0", "TemperatureAlarm", null, null)]
+    [InlineData("AdiGetModuleTemperatureValue:1:11:0 = 1", "TemperatureAlarm", App + "Error\t0xC0010005\tComputer CPU 0", App + "Information\t0x40010006\tComputer CPU 0")]
+    [InlineData("AdiGetHardwareValue:31 = 257", "VoltageAlarm", App + "Error\t0xC001000F", App + "Information\t0x40010010")]   // UPS PowerOk and OverCurrent
+    public void AdiMonitorPollsModulesBatteryUpsAndPanels(string deviceLine, string flag, string alarmEntry, string okEntry)
     {
         File.WriteAllText(Device, Healthy + deviceLine + "\n");
         File.Delete(Trace);
+        File.Delete(Events);
         RaiseAllFlags();
         var monitor = new AdiMonitor();
-        var e = Record.Exception(() => { monitor.CheckPcModules(); monitor.CheckCmosBattery(); monitor.WritePcAlarms(); });
-        Assert.Equal(hostLimit, e is ArgumentException);
-        monitor.CheckPanelModules();
-        monitor.WritePanelAlarms();
+        void Poll()
+        {
+            monitor.CheckPcModules();
+            monitor.CheckCmosBattery();
+            monitor.WritePcAlarms();
+            monitor.CheckPanelModules();
+            monitor.WritePanelAlarms();
+        }
+        Poll();
         var calls = File.ReadAllLines(Trace);
         Assert.Contains("AdiGetModuleTemperatureValue:1:11:0", calls);
         Assert.Contains("AdiGetPanelModuleTemperatureValue:1:0:0:0", calls);
-        Assert.Equal(lastPcCall, calls.TakeWhile(x => !x.StartsWith("AdiSelectPanel")).Last());
+        Assert.Equal("AdiGetHardwareValue:31", calls.TakeWhile(x => !x.StartsWith("AdiSelectPanel")).Last());
         var written = File.ReadAllText(AlarmsFile);
         Assert.Contains("<PanelTemperatureAlarm>false", written);
-        Assert.Contains("<TemperatureAlarm>" + (hostLimit ? "true" : "false"), written);
+        Assert.Contains($"<{flag}>{(alarmEntry != null ? "true" : "false")}", written);
+        Assert.Equal(new[] { alarmEntry }.Where(x => x != null), Entries());
         File.WriteAllText(Device, Healthy);
+        Poll();
+        Assert.Contains($"<{flag}>false", File.ReadAllText(AlarmsFile));
+        Assert.Equal(new[] { alarmEntry, okEntry }.Where(x => x != null), Entries());
     }
 
     [Theory]
-    [InlineData(100, false)]
-    [InlineData(5, true)]
-    public void DiskMonitorChecksSmartThroughWmi(byte current, bool hostLimit)
+    [InlineData(100, null)]
+    [InlineData(5, App + "Error\t0xC0010009\tHarddisk Disk A 5")]
+    public void DiskMonitorChecksSmartThroughWmi(byte current, string entry)
     {
         File.WriteAllText(Wmi, WmiFile(current));
+        File.Delete(Events);
         RaiseAllFlags();
         var monitor = new DiskMonitor();
-        Assert.Equal(hostLimit, Record.Exception(monitor.CheckSmartValues) is ArgumentException);
+        monitor.CheckSmartValues();
         monitor.WriteAlarms();
-        Assert.Contains("<SmartAlarm>false", File.ReadAllText(AlarmsFile));
+        Assert.Contains("<SmartAlarm>" + (entry != null ? "true" : "false"), File.ReadAllText(AlarmsFile));
+        Assert.Equal(new[] { entry }.Where(x => x != null), Entries());
         File.WriteAllText(Wmi, WmiFile(100));
     }
 
