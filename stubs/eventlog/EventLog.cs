@@ -15,8 +15,9 @@ namespace System.Diagnostics
 {
     internal class EventLog : IDisposable
     {
-        // The sources created in this process; both monitoring loops write, so one write at a time.
+        // The sources created in this process.
         private static readonly HashSet<string> sources = new HashSet<string>();
+        // Both monitoring loops of the service write, so one write at a time.
         private static readonly object writeLock = new object();
 
         public string Source { get; set; }
@@ -46,7 +47,7 @@ namespace System.Diagnostics
 
         public void WriteEvent(EventInstance instance, byte[] data, params object[] values)
         {
-            Write(instance.EntryType, instance.InstanceId, values ?? new object[0]);
+            Write(instance.EntryType, instance.InstanceId, values);
         }
 
         private void Write(EventLogEntryType type, long instanceId, params object[] values)
