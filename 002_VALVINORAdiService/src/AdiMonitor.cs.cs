@@ -360,6 +360,10 @@ namespace VALVINOR.Adi.Service
             if (disposing)
             {
                 eventLog?.Dispose();
+                lock (alarmList)
+                {
+                    alarmList.ForEach(x => x.Dispose());
+                }
                 // Settings is a shared singleton that BrAdiSvc also disposes; this relies on its
                 // Dispose tolerating repeated calls.
                 settings?.Dispose();
@@ -377,7 +381,7 @@ namespace VALVINOR.Adi.Service
             private bool disposed;
             private bool alarmState;
             /// <summary>
-            /// Each alarm opens its own event log handle; alarms are never disposed by AdiMonitor.
+            /// Each alarm opens its own event log handle; AdiMonitor disposes its alarms with itself.
             /// </summary>
             protected readonly BrAdiSvcEventLog eventLog = new BrAdiSvcEventLog();
 

@@ -34,10 +34,11 @@ namespace VALVINOR.Adi.Service
             }
 
             // Each loop gets its own LongRunning task so that a slow hardware or disk check does
-            // not delay the others.
-            adiMonitorTask = Task.Factory.StartNew(() => AdiMonitorTask(cts.Token), cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
-            diskMonitorTask = Task.Factory.StartNew(() => DiskMonitorTask(cts.Token), cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
-            adiPanelMonitorTask = Task.Factory.StartNew(() => AdiPanelMonitorTask(cts.Token), cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+            // not delay the others; Unwrap keeps the loop itself, not only its start up to the
+            // first await.
+            adiMonitorTask = Task.Factory.StartNew(() => AdiMonitorTask(cts.Token), cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap();
+            diskMonitorTask = Task.Factory.StartNew(() => DiskMonitorTask(cts.Token), cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap();
+            adiPanelMonitorTask = Task.Factory.StartNew(() => AdiPanelMonitorTask(cts.Token), cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap();
         }
 
         /// <summary>
@@ -65,10 +66,8 @@ namespace VALVINOR.Adi.Service
                     {
                         diskMonitor.ResetAlarms();
                     }
-                    // SmartCycleTime is in hours, for example 24 gives one check a day; the delay
-                    // uses the field cts, not ct, which is the same token until OnStop sets cts to
-                    // null.
-                    await Task.Delay(TimeSpan.FromHours((double)settings.SmartCycleTime), cts.Token);
+                    // SmartCycleTime is in hours, for example 24 gives one check a day.
+                    await Task.Delay(TimeSpan.FromHours((double)settings.SmartCycleTime), ct);
                 } while (true);
             }
             catch (OperationCanceledException)
@@ -110,7 +109,7 @@ namespace VALVINOR.Adi.Service
                     }
                     // CycleTime is in seconds; the token makes the delay end at once when the
                     // service stops.
-                    await Task.Delay(TimeSpan.FromSeconds(settings.CycleTime), cts.Token);
+                    await Task.Delay(TimeSpan.FromSeconds(settings.CycleTime), ct);
                 }
                 catch (OperationCanceledException)
                 {
@@ -144,7 +143,7 @@ namespace VALVINOR.Adi.Service
                     {
                         adiMonitor.ResetPanelAlarms();
                     }
-                    await Task.Delay(TimeSpan.FromSeconds(settings.PanelCycleTime), cts.Token);
+                    await Task.Delay(TimeSpan.FromSeconds(settings.PanelCycleTime), ct);
                 }
                 catch (OperationCanceledException)
                 {
@@ -159,13 +158,14 @@ namespace VALVINOR.Adi.Service
 
         /// <summary>
         /// async void: the SCM sees the stop as finished at the first await, before the tasks have
-        /// ended, and an exception from a task is not observed here.
+        /// ended; an exception that ended a loop is rethrown here.
         /// </summary>
         protected override async void OnStop()
         {
             cts?.Cancel();
-            // Waits for all three loops so cts is not cleared while they are still running.
+            // Waits for all three loops so cts is not disposed while they are still running.
             await Task.WhenAll(diskMonitorTask, adiMonitorTask, adiPanelMonitorTask);
+            cts?.Dispose();
             cts = null;
         }
 

@@ -23,7 +23,7 @@ namespace VALVINOR.Adi.Service
             protected readonly BrAdiSvcEventLog eventLog = new BrAdiSvcEventLog();
 
             private bool disposed;
-            private bool alarmState;
+            protected bool alarmState;
 
             protected abstract void WriteEventLog();
 
@@ -106,8 +106,8 @@ namespace VALVINOR.Adi.Service
         }
 
         /// <summary>
-        /// Tracks the NVMe critical-warning byte; any nonzero value is an alarm. The event log
-        /// shows it as 8 binary digits, for example 4 becomes 00000100.
+        /// Tracks the NVMe critical-warning byte; any nonzero value is an alarm and sets
+        /// AlarmState. The event log shows it as 8 binary digits, for example 4 becomes 00000100.
         /// </summary>
         private class SmartNvmeAlarm : SmartAlarm
         {
@@ -133,6 +133,7 @@ namespace VALVINOR.Adi.Service
                     if (value != errorFlags)
                     {
                         errorFlags = value;
+                        alarmState = value > 0;
                         WriteEventLog();
                     }
                 }
@@ -167,8 +168,10 @@ namespace VALVINOR.Adi.Service
             }
 
             using (ManagementObjectSearcher mos = new ManagementObjectSearcher(new ObjectQuery("SELECT * FROM Win32_DiskDrive WHERE interfaceType='SCSI' OR interfaceType='IDE'")))
+            using (ManagementObjectCollection drives = mos.Get())
             {
-                foreach (var item in mos.Get().Cast<ManagementObject>())
+                foreach (var item in drives.Cast<ManagementObject>())
+                using (item)
                 {
                     string pnpDeviceId;
                     Nvme nvme = new Nvme(Convert.ToString((item)["DeviceID"], CultureInfo.CurrentCulture));
@@ -299,8 +302,7 @@ namespace VALVINOR.Adi.Service
         }
 
         /// <summary>
-        /// Only SmartNvmeAlarm overrides the flags and never sets AlarmState, so NVMe error flags
-        /// do not feed into this aggregate flag.
+        /// Any drive or attribute in alarm, NVMe error flags included, sets the aggregate flag.
         /// </summary>
         public void WriteAlarms()
         {

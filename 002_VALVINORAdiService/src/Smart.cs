@@ -163,12 +163,16 @@ namespace VALVINOR.Adi.Service
                 {
                     // All three queries run up front on the same searcher; each Get call uses the
                     // query set at that moment, so the order of Query assignments decides which
-                    // class each enumerator walks.
-                    System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator = mos.Get().GetEnumerator();
+                    // class each enumerator walks. Collections and enumerators are disposed when
+                    // this block is left.
+                    using ManagementObjectCollection collection = mos.Get();
+                    using System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator = collection.GetEnumerator();
                     mos.Query = new SelectQuery("MSStorageDriver_FailurePredictThresholds");
-                    System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator2 = mos.Get().GetEnumerator();
+                    using ManagementObjectCollection collection2 = mos.Get();
+                    using System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator2 = collection2.GetEnumerator();
                     mos.Query = new SelectQuery("MSStorageDriver_FailurePredictStatus");
-                    System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator3 = mos.Get().GetEnumerator();
+                    using ManagementObjectCollection collection3 = mos.Get();
+                    using System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator3 = collection3.GetEnumerator();
 
                     enumerator3.Reset();
                     ManagementObject predictFailureStatus = null;

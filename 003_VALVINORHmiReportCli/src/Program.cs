@@ -97,6 +97,8 @@ namespace VALVINOR.Hmi.Report.Cli
                 }
 
                 ClearLine();
+                // A failure of the report task is rethrown here, so it reaches the catch below.
+                task.GetAwaiter().GetResult();
                 Console.WriteLine($"{report.Progress}%");
                 Console.WriteLine(Resource.ReportCreated);
 

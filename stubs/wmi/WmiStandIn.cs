@@ -122,7 +122,7 @@ namespace System.Management
         {
         }
 
-        public class ManagementObjectEnumerator : IEnumerator
+        public class ManagementObjectEnumerator : IEnumerator, IDisposable
         {
             private readonly ManagementObjectCollection collection;
             private int index = -1;
@@ -155,10 +155,14 @@ namespace System.Management
             {
                 index = -1;
             }
+
+            public void Dispose()
+            {
+            }
         }
     }
 
-    public class ManagementBaseObject
+    public class ManagementBaseObject : IDisposable
     {
         private readonly Dictionary<string, object> properties;
 
@@ -181,6 +185,10 @@ namespace System.Management
                 }
                 return value;
             }
+        }
+
+        public void Dispose()
+        {
         }
     }
 

@@ -84,12 +84,15 @@ namespace VALVINOR.Hmi.Report.Cli.Tests
             Assert.Contains("Panel_Display unit", groups);
         }
 
-        [Fact]
-        public void WrongExtensionIsRefused()
+        [Theory]
+        [InlineData("report.doc", "Wrong file extension")]
+        [InlineData("missing/report.txt", "missing/report.txt")]   // the report cannot be written
+        public void WrongExtensionOrAFailedReportEndsWithOne(string argument, string message)
         {
-            Assert.Equal(1, Run(SampleDevice, out string output, "report.doc"));
-            Assert.Contains("Wrong file extension", output);
-            Assert.False(File.Exists(Path.Combine(dir, "report.doc")));
+            Assert.Equal(1, Run(SampleDevice, out string output, argument));
+            Assert.Contains(message, output);
+            Assert.DoesNotContain("Report created.", output);
+            Assert.False(File.Exists(Path.Combine(dir, argument)));
         }
 
         [Fact]
@@ -104,6 +107,15 @@ namespace VALVINOR.Hmi.Report.Cli.Tests
             File.WriteAllLines(nameless, File.ReadAllLines(SampleDevice).Where(l => !l.StartsWith("AdiGetModuleFactoryValue:5:0:0")));
             Run(nameless, out _);
             Assert.True(File.Exists(Path.Combine(dir, "HMI Report.txt")));
+        }
+
+        [Fact]
+        public void ADeviceWithoutDataLeavesNoTemporaryFile()
+        {
+            string device = Path.Combine(dir, "no-data.txt");
+            File.WriteAllLines(device, File.ReadAllLines(SampleDevice).Where(l => !l.StartsWith("AdiUploadFile:")));
+            Assert.Equal(0, Run(device, out _, "report.txt"));
+            Assert.Empty(Directory.GetFiles(dir, "*.tmp"));
         }
 
         [Fact]

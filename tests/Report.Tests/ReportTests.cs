@@ -83,4 +83,67 @@ public class ReportTests
         Assert.Equal(accepted, e == null);
         if (!accepted) Assert.IsType<ArgumentException>(e);
     }
+
+    // The report groups given, run on a device file of the test into a text report; its lines.
+    // Mono keeps its registry (HKLM) in the folder named by MONO_REGISTRY_PATH.
+    static string[] TextReport(string device, params Func<ReportWriter, ReportGroup>[] groups)
+    {
+        var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        File.WriteAllText(Path.Combine(dir, "device.txt"), device);
+        Environment.SetEnvironmentVariable("ADI_STANDIN", Path.Combine(dir, "device.txt"));
+        var file = Path.Combine(dir, "r.txt");
+        using (var w = new TextReportWriter(file))
+        {
+            w.Create();
+            foreach (var group in groups)
+                group(w).Create();
+            w.CloseReportFile();
+        }
+        return File.ReadAllLines(file);
+    }
+
+    static ReportTests() =>
+        Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName);
+
+    const string Device = "AdiGetDeviceType = 26\nAdiGetHardwareValue:89 = 1\nAdiGetSelectedPanel = 0\n";
+
+    [Theory]
+    [InlineData("1", "Synchronized: Supported")]
+    [InlineData("0", "Synchronized: Not supported")]
+    public void HypervisorSyncReadsSupportedOrNot(string value, string line)
+    {
+        using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\AdiDriver"))
+        {
+            key.SetValue("InstallLocation", "/opt/adi");
+            key.SetValue("DisplayVersion", "3.10");
+            key.SetValue("InstallDate", "20240318");
+        }
+        Assert.Contains(line, TextReport(Device + "AdiGetFirmwareValue:37 = " + value + "\n", w => new ReportGroupBrDriversAndTools(w)));
+    }
+
+    // Panel 0 is linked but not local: its Panel module writes only the status group, closed
+    // before the next group, as every group is.
+    [Fact]
+    public void LinkedPanelGetsAClosedStatusGroup()
+    {
+        var lines = TextReport(Device + "AdiSelectPanel:0 = 1\nAdiGetHardwareValue:13 = 1\nAdiGetHardwareValue:88 = 0\nAdiGetPanelModuleName:0:0 = \"Display unit\"\nAdiGetFanValue:0 = 30\n",
+            w => new ReportGroupPanelModule(w, 0, VALVINOR.Adi.Interop.PanelModuleNumber.Panel), w => new ReportGroupFan(w));
+        var groups = lines.Select((line, i) => (line, i)).Where(x => x.line.StartsWith("--- ")).Select(x => x.i).ToArray();
+        Assert.Equal(new[] { "--- Panel_Display unit ---", "Status" }, lines.Skip(groups[0]).Where(x => x != "").Take(2));
+        Assert.Equal(2, groups.Length);
+        Assert.Equal("", lines[groups[1] - 1]);
+    }
+
+    // The UPS tool may hold its settings open for reading only: they are still read, not taken
+    // for defaults.
+    [Fact]
+    public void UpsSettingsAreReadWhileOpenForReadingElsewhere()
+    {
+        var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+        File.WriteAllText(file, "<SettingsData><OnBatteryShutdownEnable>true</OnBatteryShutdownEnable></SettingsData>");
+        SettingsData settings;
+        using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+            new ClassToXmlSerializer(file, typeof(SettingsData), null).DeserializeFromXml(out settings);
+        Assert.True(settings.OnBatteryShutdownEnable);
+    }
 }

@@ -197,6 +197,8 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
     {
         public void Start() => OnStart(null);
         public void Halt() => OnStop();
+        public System.Threading.Tasks.Task[] Loops => new[] { "adiMonitorTask", "diskMonitorTask", "adiPanelMonitorTask" }
+            .Select(x => (System.Threading.Tasks.Task)typeof(BrAdiSvc).GetField(x, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this)).ToArray();
     }
 
     [Fact]
@@ -213,7 +215,11 @@ AdiGetPanelModuleTemperatureValue:1:0:0:0 = 0
         var length = new FileInfo(Trace).Length;
         Thread.Sleep(1500);
         Assert.Equal(length, new FileInfo(Trace).Length);
+        // The loops run until the stop, and end without a fault.
+        Assert.DoesNotContain(service.Loops, x => x.IsCompleted);
         service.Halt();
+        WaitFor(() => service.Loops.All(x => x.IsCompleted));
+        Assert.DoesNotContain(service.Loops, x => x.IsFaulted);
         SetFile(Ini, null, () => !Settings.Instance.DataTransferActive);
         SetFile(SettingsFile, null, () => !Settings.Instance.MonitorEnable);
     }

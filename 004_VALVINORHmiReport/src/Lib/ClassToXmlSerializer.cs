@@ -98,7 +98,7 @@ namespace VALVINOR.Hmi.Report.Library
                     return;
                 }
 
-                using (FileStream fileStream = new FileStream(filePath, FileMode.Open))
+                using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     // The cast throws if the serializer was built for a type other than T, which
                     // also ends in the default.

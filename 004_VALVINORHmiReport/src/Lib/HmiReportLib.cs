@@ -20,9 +20,6 @@ namespace VALVINOR.Hmi.Report.Library
 
         public HmiReportLib(string reportFileName)
         {
-            // Sets the culture of the calling thread only; GenerateReportAsync runs the work on a
-            // pool thread, which keeps its own culture.
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-us");
             report = new ReportGenerator(reportFileName);
         }
 
@@ -81,6 +78,11 @@ namespace VALVINOR.Hmi.Report.Library
 
         public void GenerateReport(CancellationToken ct)
         {
+            // The report is formatted in en-us on the thread that runs it, also on the pool
+            // thread of GenerateReportAsync. Each run counts its steps from zero.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-us");
+            reportGenerationSteps = 0;
+            reportGenerationStep = 0;
             switch (Path.GetExtension(fileName).ToLower())
             {
                 case ".zip":
@@ -414,7 +416,7 @@ namespace VALVINOR.Hmi.Report.Library
                 Arguments = "/c " + command
             };
 
-            var p = new Process {StartInfo = processInfo};
+            using var p = new Process {StartInfo = processInfo};
             p.Start();
 
             p.WaitForExit();
@@ -430,7 +432,7 @@ namespace VALVINOR.Hmi.Report.Library
                 FileName = "cmd.exe",
                 Arguments = "/c " + command
             };
-            var p = new Process {StartInfo = processInfo};
+            using var p = new Process {StartInfo = processInfo};
             p.Start();
 
             // Output is read to the end before WaitForExit so the child cannot block on a full

@@ -83,11 +83,11 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
 
             report.OpenNewItem(Resources.ReportGroupDriverAndToolsItemHypervisorSyncName);
-            // Only a successful read that also returns true counts as supported. A failed read and
-            // a read of false both go to the error check below.
-            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.FW_HYPERVISOR_SYNC_SUPPORTED, out bool hypervisorSyncSupport) && hypervisorSyncSupport)
+            // A successful read gives supported or not supported; only a failed read goes to the
+            // error check below.
+            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.FW_HYPERVISOR_SYNC_SUPPORTED, out bool hypervisorSyncSupport))
             {
-                report.WriteItemResult(Resources.Supported, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                report.WriteItemResult(hypervisorSyncSupport ? Resources.Supported : Resources.NotSupported, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
             else
             {

@@ -37,11 +37,13 @@ namespace VALVINOR.Hmi.Report.Lib
 
         private void CpuInfo()
         {
-            ManagementObjectSearcher mos = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_Processor"));
+            using ManagementObjectSearcher mos = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_Processor"));
+            using ManagementObjectCollection processors = mos.Get();
 
             // Only the first processor object is reported; the break below ends the loop after one
             // pass. With no result the section has no processor items.
-            foreach (ManagementObject moReturn in mos.Get())
+            foreach (ManagementObject moReturn in processors)
+            using (moReturn)
             {
                 report.OpenNewItem(ReportResources.ReportGroupCpuItemCpuNameName, null);
                 // The indexer result is converted with ToString without a null check, so a
@@ -89,7 +91,7 @@ namespace VALVINOR.Hmi.Report.Lib
                             report.WriteItemResult(ReportResources.NotAvailable, ReportWriter.ErrorValue.No,
                                 ReportWriter.ItemFormat.String);
                         else
-                            report.WriteItemResult(new Win32Exception(Marshal.GetLastWin32Error()).Message, ReportWriter.ErrorValue.No,
+                            report.WriteItemResult(new Win32Exception(Marshal.GetLastWin32Error()).Message, ReportWriter.ErrorValue.Failed,
                               ReportWriter.ItemFormat.String);
                         report.CloseItem();
                     }

@@ -60,8 +60,6 @@ namespace VALVINOR.Hmi.Report.Lib
                     reportGroupCreated = true;
                 }
 
-                report.AddNewGroup(ReportResources.ReportGroupFanGroupName, ReportResources.ReportGroupFanGroupDescription,
-                    null, null);
                 report.OpenNewItem(ReportResources.ReportGroupFanItemFanMinSpeedName, null);
                 report.WriteItemResult(string.Format(minFanSpeed == 0 ? "Auto" : "{0}%", minFanSpeed),
                   ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);

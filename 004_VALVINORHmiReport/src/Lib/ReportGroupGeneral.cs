@@ -187,17 +187,17 @@ namespace VALVINOR.Hmi.Report.Lib
 
             report.OpenNewItem(ReportResources.ReportGroupGeneralItemSystemDataName, null);
             string tmpFile = Path.GetTempFileName();;
-            // The temporary file is deleted only after a successful upload; on failure the file
-            // from GetTempFileName stays in the temp folder.
+            // The temporary file from GetTempFileName is deleted after the upload, whether it
+            // succeeded or not.
             if (NativeMethods.AdiUploadFile(tmpFile, DeviceDataType.SDB, null, IntPtr.Zero))
             {
                 report.WriteItemResult((new System.IO.FileInfo(tmpFile)).Length.ToString(), ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.Bytes);
-                File.Delete(tmpFile);
             }
             else
                 report.WriteItemResult(ReportResources.NotAvailable, ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.String);
+            File.Delete(tmpFile);
             report.CloseItem();
 
             report.OpenNewItem(ReportResources.ReportGroupGeneralItemSystemData2Name, null);
@@ -206,11 +206,11 @@ namespace VALVINOR.Hmi.Report.Lib
             {
                 report.WriteItemResult((new System.IO.FileInfo(tmpFile)).Length.ToString(), ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.Bytes);
-                File.Delete(tmpFile);
             }
             else
                 report.WriteItemResult(ReportResources.NotAvailable, ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.String);
+            File.Delete(tmpFile);
             report.CloseItem();
 
             report.OpenNewItem(ReportResources.ReportGroupGeneralItemSystemData3Name, null);
@@ -219,11 +219,11 @@ namespace VALVINOR.Hmi.Report.Lib
             {
                 report.WriteItemResult((new System.IO.FileInfo(tmpFile)).Length.ToString(), ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.Bytes);
-                File.Delete(tmpFile);
             }
             else
                 report.WriteItemResult(ReportResources.NotAvailable, ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.String);
+            File.Delete(tmpFile);
             report.CloseItem();
 
         }

@@ -28,11 +28,12 @@ namespace VALVINOR.Hmi.Report.Lib
         {
             report.AddNewGroup(ReportResources.ReportGroupMemoryGroupName, ReportResources.ReportGroupMemoryGroupDescription,
             ReportResources.ReportGroupMemoryCategoryPhysicalMem, null);
-            ManagementObjectSearcher mos = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_OperatingSystem"));
+            using ManagementObjectSearcher mos = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_OperatingSystem"));
+            using ManagementObjectCollection operatingSystems = mos.Get();
 
             // Only the first operating system object is used; the break at the end stops after one
             // pass.
-            foreach (ManagementObject moReturn in mos.Get())
+            foreach (ManagementObject moReturn in operatingSystems)
             {
                 // memory values must be divided by 1024 --> result in Mb
 

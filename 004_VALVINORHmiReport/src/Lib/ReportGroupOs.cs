@@ -115,12 +115,13 @@ namespace VALVINOR.Hmi.Report.Lib
                 // Only the first matching licensing product is reported; the break after one item
                 // keeps the partial key from appearing more than once. If nothing matches, no
                 // partial key item is written at all.
-                ManagementObjectSearcher licenseSearcher = new ManagementObjectSearcher(
+                using ManagementObjectSearcher licenseSearcher = new ManagementObjectSearcher(
                     new SelectQuery("SELECT * FROM SoftwareLicensingProduct " +
                                     "WHERE ApplicationId = \"55c92734-d682-4d71-983e-d6ec3f16059f\" AND LicenseIsAddon = FALSE AND PartialProductKey != NULL"));
                 // Get() runs the WMI query here, and any WMI failure is thrown out of Create and
-                // not caught in this class.
-                foreach (ManagementObject queryObj in licenseSearcher.Get())
+                // not caught in this class; the searcher is disposed all the same.
+                using ManagementObjectCollection licenses = licenseSearcher.Get();
+                foreach (ManagementObject queryObj in licenses)
                 {
                     report.OpenNewItem(Resources.ReportGroupOsItemOsPartialKeyName);
                     report.WriteItemResult(queryObj["PartialProductKey"].ToString());
@@ -201,7 +202,8 @@ namespace VALVINOR.Hmi.Report.Lib
             report.OpenNewItem(Resources.ReportGroupOsItemOsIsAdminName);
             // Administrator membership reflects the current process token; without elevation under
             // UAC this can report No for an administrator account.
-            WindowsPrincipal windowsPrincipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            using WindowsIdentity windowsIdentity = WindowsIdentity.GetCurrent();
+            WindowsPrincipal windowsPrincipal = new WindowsPrincipal(windowsIdentity);
             bool isAdmin = windowsPrincipal.IsInRole(WindowsBuiltInRole.Administrator);
             report.WriteItemResult(isAdmin ? Resources.Yes : Resources.No, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
             report.CloseItem();

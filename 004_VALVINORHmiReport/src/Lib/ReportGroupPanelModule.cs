@@ -65,6 +65,7 @@ namespace VALVINOR.Hmi.Report.Lib {
 					//─ Status ─
 					report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryStatus);
 					CommonInfo();
+					report.CloseGroup();
 				}
 				return;
 			}
@@ -766,12 +767,12 @@ namespace VALVINOR.Hmi.Report.Lib {
 			if (ledCount > 0) {
 				bool multiColLeds;
 				// When this flag cannot be read, only the first LED matrix is shown.
-				if (!NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.LedMonochrome, out multiColLeds)) {
+				if (!NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.SupportMultiLedMatrix, out multiColLeds)) {
 					multiColLeds = false;
 				}
 				for (byte ledMatrixIndex = 0; ledMatrixIndex < 4; ledMatrixIndex++) {
-					// Up to four LED matrices are shown when the flag read from LedMonochrome is
-					// set; otherwise only the first matrix is shown.
+					// Up to four LED matrices are shown when multiple LED matrices are supported;
+					// otherwise only the first matrix is shown.
 					if (ledMatrixIndex > 0 && !multiColLeds) {
 						break;
 					}

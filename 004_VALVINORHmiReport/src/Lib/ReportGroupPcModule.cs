@@ -66,9 +66,10 @@ namespace VALVINOR.Hmi.Report.Lib
 
             Temperatures();
 
-            // The read succeeding is what marks the module as having a ready relay. The returned
-            // bool is then shown as closed or open.
-            if (NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.SupportsReadyRelais, moduleNumber, 0, out bool readyClosed))
+            // Only a module that reports a ready relay gets the category; the relay state read
+            // then is shown as closed or open.
+            if (NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.SupportsReadyRelais, moduleNumber, 0, out bool readySupported) && readySupported &&
+                NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.RdyState, moduleNumber, 0, out bool readyClosed))
             {
                 report.AddNewCategory(Resources.ReportGroupPcModuleCategoryReadyRelay);
                 report.OpenNewItem(Resources.ReportGroupPcModuleItemReadyStateName, Resources.ReportGroupPcModuleItemReadyStateDesc);

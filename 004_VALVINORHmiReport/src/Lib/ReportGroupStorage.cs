@@ -64,18 +64,23 @@ namespace VALVINOR.Hmi.Report.Lib
             var firstDevice = false;
             // One searcher is reused for the three failure-prediction classes in root\wmi. Only
             // the Query changes between calls.
-            var wmiSearcher = new ManagementObjectSearcher();
-            wmiSearcher.Scope = new ManagementScope(@"\\root\wmi");
+            // Searchers, collections and enumerators are disposed when Create is left.
+            using var wmiSearcher = new ManagementObjectSearcher();
+            wmiSearcher.Scope = new ManagementScope(@"\root\wmi");
             wmiSearcher.Query = new SelectQuery("MSStorageDriver_FailurePredictData");
-            var smartData = wmiSearcher.Get().GetEnumerator();
+            using var smartDataCollection = wmiSearcher.Get();
+            using var smartData = smartDataCollection.GetEnumerator();
             wmiSearcher.Query = new SelectQuery("MSStorageDriver_FailurePredictThresholds");
-            var smartThreshold = wmiSearcher.Get().GetEnumerator();
+            using var smartThresholdCollection = wmiSearcher.Get();
+            using var smartThreshold = smartThresholdCollection.GetEnumerator();
             wmiSearcher.Query = new SelectQuery("MSStorageDriver_FailurePredictStatus");
-            var smartStatus = wmiSearcher.Get().GetEnumerator();
+            using var smartStatusCollection = wmiSearcher.Get();
+            using var smartStatus = smartStatusCollection.GetEnumerator();
             // Only SCSI and IDE interface drives are listed, so the search returns no other drive
             // types.
-            var diskDrives = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_DiskDrive WHERE interfaceType='SCSI' OR interfaceType='IDE'"));
-            foreach (var disk in diskDrives.Get())
+            using var diskDrives = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_DiskDrive WHERE interfaceType='SCSI' OR interfaceType='IDE'"));
+            using var disks = diskDrives.Get();
+            foreach (var disk in disks)
             {
                 // The first disk opens the report group and every later disk adds a category under
                 // it.

@@ -89,11 +89,11 @@ namespace VALVINOR.Hmi.Report.Library
             report.CloseItem();
 
             report.OpenNewItem(Resources.ReportGroupDriverAndToolsItemHypervisorSyncName, null);
-            // Both the call and the value must succeed to show Supported. A successful call that
-            // reports false falls through to the error checks.
-            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.HypervisorSupported, out bool hypervisorSupported) && hypervisorSupported)
+            // A successful call shows Supported or Not supported; only a failed call goes to the
+            // error checks.
+            if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.HypervisorSupported, out bool hypervisorSupported))
             {
-                report.WriteItemResult(Resources.Supported, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                report.WriteItemResult(hypervisorSupported ? Resources.Supported : Resources.NotSupported, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
             else if (NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiNotSupported
                 || NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiInvalidParameter) // BIOS based systems return Win32ErrorCode::AdiInvalidParameter
@@ -139,7 +139,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             report.OpenNewItem(Resources.ReportGroupDriverAndToolsItemInterruptName, null);
 
-            // Unlike the hypervisor check, a successful call always yields a definite Supported or
+            // As in the hypervisor check, a successful call always yields a definite Supported or
             // Not supported value here.
             if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.InterruptSupported, out bool interruptSupported))
             {

@@ -52,10 +52,12 @@ namespace VALVINOR.Hmi.Report.Library
    // get information about the CPU
    using (ManagementObjectSearcher searcher =
     new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_Processor")))
+   using (ManagementObjectCollection processors = searcher.Get())
    {
     // One set of items is written per Win32_Processor instance, so a multi-socket system repeats
     // the whole block, including the board type.
-    foreach (ManagementObject obj in searcher.Get())
+    foreach (ManagementObject obj in processors)
+    using (obj)
     {
      // CPU name
      report.OpenNewItem(Properties.Resources.ReportGroupCpuItemCpuNameName, null);
@@ -107,8 +109,8 @@ namespace VALVINOR.Hmi.Report.Library
        }
        else
        {
-        // Other errors show the system message text, yet still with no error mark.
-        report.WriteItemResult(new Win32Exception(NativeMethods.AdiGetLastError()).Message, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+        // Other errors show the system message text with an error mark.
+        report.WriteItemResult(new Win32Exception(NativeMethods.AdiGetLastError()).Message, ReportWriter.ErrorValue.Failed, ReportWriter.ItemFormat.String);
        }
        report.CloseItem();
       }

@@ -33,8 +33,10 @@ namespace VALVINOR.Hmi.Report.Library
             report.AddNewGroup(Properties.Resources.ReportGroupMemoryGroupName, Properties.Resources.ReportGroupMemoryGroupDescription, Properties.Resources.ReportGroupMemoryCategoryPhysicalMem, null);
 
             using (var s = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_OperatingSystem")))
+            using (var result = s.Get())
             {
-                foreach (var managementBaseObject in s.Get())
+                foreach (var managementBaseObject in result)
+                using (managementBaseObject)
                 {
                     var m = (ManagementObject)managementBaseObject;
 

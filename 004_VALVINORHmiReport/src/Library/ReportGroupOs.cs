@@ -162,8 +162,9 @@ namespace VALVINOR.Hmi.Report.Library
                 #region Operating System
 
                 using (var s = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_OperatingSystem")))
+                using (var result = s.Get())
                 {
-                    foreach (var managementBaseObject in s.Get().Cast<ManagementObject>())
+                    foreach (var managementBaseObject in result.Cast<ManagementObject>())
                     {
                         currentWriter.WriteStartElement("WMI_Win32_OperatingSystem");
 
@@ -180,11 +181,12 @@ namespace VALVINOR.Hmi.Report.Library
                 #region Hard Disk Drive
 
                 using (var s = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_DiskDrive")))
+                using (var result = s.Get())
                 {
                     // The byte counter only has to stay unique within this document. Past 255
                     // disks it wraps, and element names would repeat.
                     byte i = 0;
-                    foreach (var managementBaseObject in s.Get().Cast<ManagementObject>())
+                    foreach (var managementBaseObject in result.Cast<ManagementObject>())
                     {
                         // Adding the index suffix, such as WMI_win32_diskDrive_0, keeps sibling
                         // element names distinct. The activated snapshot below numbers its
@@ -218,9 +220,10 @@ namespace VALVINOR.Hmi.Report.Library
                 // Only physical adapters are listed, so virtual adapters cannot change the
                 // hardware set.
                 using (var s = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_Networkadapter WHERE PhysicalAdapter='true'")))
+                using (var result = s.Get())
                 {
                     byte i = 0;
-                    foreach (var managementBaseObject in s.Get().Cast<ManagementObject>())
+                    foreach (var managementBaseObject in result.Cast<ManagementObject>())
                     {
                         currentWriter.WriteStartElement(string.Format("{0}_{1}", "WMI_win32_networkadapter", i));
 
@@ -257,7 +260,8 @@ namespace VALVINOR.Hmi.Report.Library
 
             report.OpenNewItem(Properties.Resources.ReportGroupOsItemActivatedHwConfig, null);
 
-            // GetTempFileName creates the file here. It is only deleted on the success path below.
+            // GetTempFileName creates the file here. It is deleted after the upload, whether it
+            // succeeded or not.
             var tempFile = Path.GetTempFileName();
             if (VALVINOR.Adi.Interop.NativeMethods.AdiUploadFile(tempFile, DeviceDataType.Update, null, IntPtr.Zero))
             {
@@ -351,15 +355,16 @@ namespace VALVINOR.Hmi.Report.Library
                     }
                 }
 
-                // The file is deleted only after the archive is disposed, because the open archive
-                // still holds it.
-                File.Delete(tempFile);
                 report.WriteItemResult(hwConfig.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
             }
             else
             {
                 report.WriteItemResult(Properties.Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
+
+            // The file is deleted only after the archive is disposed, because the open archive
+            // still holds it.
+            File.Delete(tempFile);
 
             report.CloseItem();
 
@@ -388,8 +393,9 @@ namespace VALVINOR.Hmi.Report.Library
                 // Only the first non-add-on product with a partial key is reported. If none
                 // exists, no item is written.
                 using (var s = new ManagementObjectSearcher(new SelectQuery(@"SELECT * FROM SoftwareLicensingProduct WHERE ApplicationId = ""55c92734-d682-4d71-983e-d6ec3f16059f"" AND LicenseIsAddon = FALSE AND PartialProductKey != NULL")))
+                using (var result = s.Get())
                 {
-                    foreach (var item in s.Get().Cast<ManagementObject>())
+                    foreach (var item in result.Cast<ManagementObject>())
                     {
                         report.OpenNewItem(Properties.Resources.ReportGroupOsItemOsPartialKeyName, null);
                         report.WriteItemResult(item["PartialProductKey"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
@@ -473,7 +479,8 @@ namespace VALVINOR.Hmi.Report.Library
             report.OpenNewItem(Properties.Resources.ReportGroupOsItemOsIsAdminName, null);
             // IsInRole reflects the current token. Under UAC, a non-elevated admin process reports
             // "No".
-            var principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            using var identity = WindowsIdentity.GetCurrent();
+            var principal = new WindowsPrincipal(identity);
             var admin = principal.IsInRole(WindowsBuiltInRole.Administrator);
             report.WriteItemResult(admin ? Properties.Resources.Yes : Properties.Resources.No, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
             report.CloseItem();

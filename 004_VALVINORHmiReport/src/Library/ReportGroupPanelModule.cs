@@ -107,6 +107,7 @@ namespace VALVINOR.Hmi.Report.Library
                         report.AddNewGroupWithManualSubCats(string.Format(CultureInfo.CurrentCulture, Properties.Resources.ReportGroupPanelModuleGroupName, moduleName), string.Format(CultureInfo.CurrentCulture, Properties.Resources.ReportGroupPanelModuleGroupDescription, moduleName));
                         report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryStatus);
                         CommonInfo();
+                        report.CloseGroup();
                     }
 
                     // Further information of this module can't be read through ICE connection.
@@ -542,9 +543,9 @@ namespace VALVINOR.Hmi.Report.Library
                         }
 
                         // Fractional hours are split into whole hours and minutes, for example
-                        // 12.5 becomes "12h 30min". The minutes part is a float and keeps any
-                        // fraction.
-                        report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0}h {1}min", (int)hours, (hours - (int)hours) * 60), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        // 12.5 becomes "12h 30min". The minutes part is a float, rounded to whole
+                        // minutes.
+                        report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0}h {1:0}min", (int)hours, (hours - (int)hours) * 60), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
                     }
                 }

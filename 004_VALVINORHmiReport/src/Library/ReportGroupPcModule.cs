@@ -357,8 +357,8 @@ namespace VALVINOR.Hmi.Report.Library
                         }
                         // The value is in fractional hours and is split into whole hours and
                         // minutes. For example, 2.5 gives 2 hours and 30 minutes. The minutes come
-                        // from a float and are formatted without a format specifier.
-                        this.report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0}h {1}min", (int)hours, (hours - (int)hours) * 60.0f), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        // from a float and are rounded to whole minutes.
+                        this.report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0}h {1:0}min", (int)hours, (hours - (int)hours) * 60.0f), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         this.report.CloseItem();
                     }
                 }

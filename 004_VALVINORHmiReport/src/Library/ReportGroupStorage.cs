@@ -28,8 +28,9 @@ namespace VALVINOR.Hmi.Report.Library
             bool groupCreated = false;
 
             using (var searcher = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_DiskDrive WHERE interfaceType='SCSI' OR interfaceType='IDE'")))
+            using (var drives = searcher.Get())
             {
-                foreach (ManagementObject wmiHd in searcher.Get())
+                foreach (ManagementObject wmiHd in drives)
                 {
                     // The same DeviceID string feeds both the NVMe probe here and the SMART reader
                     // in the non-NVMe branch, so each drive is identified the same way on both

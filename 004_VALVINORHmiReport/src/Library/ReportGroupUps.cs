@@ -449,8 +449,8 @@ namespace VALVINOR.Hmi.Report.Library
                                                     out float hours))
       {
         // Fractional hours are split into whole hours and minutes: 2.5 gives "2h 30min". The
-        // minutes are not rounded, so they may show decimals.
-        report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0}h {1}min", (int)hours, (hours - (int)hours) * 60f),
+        // minutes are rounded to whole minutes.
+        report.WriteItemResult(string.Format(CultureInfo.CurrentCulture, "{0}h {1:0}min", (int)hours, (hours - (int)hours) * 60f),
                                ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
       }
       else

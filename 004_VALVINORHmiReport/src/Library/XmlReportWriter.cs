@@ -558,8 +558,9 @@ namespace VALVINOR.Hmi.Report.Library
 
             // FileMode.Create would also truncate an existing file on its own.
             using (Stream xslFile = new FileStream(xslFileName, FileMode.Create, FileAccess.Write))
+            using (Stream xslResource = Assembly.GetExecutingAssembly().GetManifestResourceStream("VALVINOR.Hmi.Report.Library.HmiReport.xsl"))
             {
-                Assembly.GetExecutingAssembly().GetManifestResourceStream("VALVINOR.Hmi.Report.Library.HmiReport.xsl").CopyTo(xslFile);
+                xslResource.CopyTo(xslFile);
             }
         }
 
