@@ -202,8 +202,7 @@ namespace VALVINOR.Hmi.Report.Lib
             report.OpenNewItem(Resources.ReportGroupOsItemOsIsAdminName);
             // Administrator membership reflects the current process token; without elevation under
             // UAC this can report No for an administrator account.
-            using WindowsIdentity windowsIdentity = WindowsIdentity.GetCurrent();
-            WindowsPrincipal windowsPrincipal = new WindowsPrincipal(windowsIdentity);
+            WindowsPrincipal windowsPrincipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
             bool isAdmin = windowsPrincipal.IsInRole(WindowsBuiltInRole.Administrator);
             report.WriteItemResult(isAdmin ? Resources.Yes : Resources.No, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
             report.CloseItem();

@@ -479,8 +479,7 @@ namespace VALVINOR.Hmi.Report.Library
             report.OpenNewItem(Properties.Resources.ReportGroupOsItemOsIsAdminName, null);
             // IsInRole reflects the current token. Under UAC, a non-elevated admin process reports
             // "No".
-            using var identity = WindowsIdentity.GetCurrent();
-            var principal = new WindowsPrincipal(identity);
+            var principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
             var admin = principal.IsInRole(WindowsBuiltInRole.Administrator);
             report.WriteItemResult(admin ? Properties.Resources.Yes : Properties.Resources.No, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
             report.CloseItem();
