@@ -85,7 +85,6 @@ public class ReportTests
     }
 
     // The report groups given, run on a device file of the test into a text report; its lines.
-    // Mono keeps its registry (HKLM) in the folder named by MONO_REGISTRY_PATH.
     static string[] TextReport(string device, params Func<ReportWriter, ReportGroup>[] groups)
     {
         var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
@@ -102,6 +101,7 @@ public class ReportTests
         return File.ReadAllLines(file);
     }
 
+    // Mono keeps its registry (HKLM) in the folder named by MONO_REGISTRY_PATH.
     static ReportTests() =>
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName);
 
