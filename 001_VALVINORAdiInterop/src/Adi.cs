@@ -16,8 +16,8 @@ namespace VALVINOR.Adi.Interop
         /// Each flag tests one bit; the &amp; promotes to int, so "&gt; 0" holds for every bit of
         /// the short.
         /// </summary>
-        public bool Low { get { return (data & (1)) > 0; } }
-        public bool Fatal { get { return (data & (2)) > 0; } }
+        public bool Low { get { return (data & 1) > 0; } }
+        public bool Fatal { get { return (data & 2) > 0; } }
     }
 
     public struct TemperatureState

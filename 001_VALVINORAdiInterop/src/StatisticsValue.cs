@@ -13,15 +13,15 @@ namespace VALVINOR.Adi.Interop
         FanOnHours = 2,
         PanelBacklightOnCycles = 3,
         PanelBacklightOnHours = 4,
-        [System.Obsolete("This value is no longer supported.")]
+        [Obsolete("This value is no longer supported.")]
         CpuPowerOnCycles = 5,
-        [System.Obsolete("This value is no longer supported.")]
+        [Obsolete("This value is no longer supported.")]
         CpuPowerOnHours = 6,
         IfPowerOnCycles = 7,
         IfPowerOnHours = 8,
-        [System.Obsolete("This value is no longer supported.")]
+        [Obsolete("This value is no longer supported.")]
         IoPowerOnCycles = 9,
-        [System.Obsolete("This value is no longer supported.")]
+        [Obsolete("This value is no longer supported.")]
         IoPowerOnHours = 10,
         BusPowerOnCycles = 11,
         BusPowerOnHours = 12,
