@@ -36,7 +36,7 @@ namespace VALVINOR.Adi.Service
                 if (value != data.TemperatureAlarm)
                 {
                     data.TemperatureAlarm = value;
-                    WriteDateToFile();
+                    WriteDataToFile();
                 }
             }
         }
@@ -49,7 +49,7 @@ namespace VALVINOR.Adi.Service
                 if (value != data.PanelTemperatureAlarm)
                 {
                     data.PanelTemperatureAlarm = value;
-                    WriteDateToFile();
+                    WriteDataToFile();
                 }
             }
         }
@@ -62,7 +62,7 @@ namespace VALVINOR.Adi.Service
                 if (value != data.FanAlarm)
                 {
                     data.FanAlarm = value;
-                    WriteDateToFile();
+                    WriteDataToFile();
                 }
             }
         }
@@ -75,7 +75,7 @@ namespace VALVINOR.Adi.Service
                 if (value != data.SmartAlarm)
                 {
                     data.SmartAlarm = value;
-                    WriteDateToFile();
+                    WriteDataToFile();
                 }
             }
         }
@@ -88,12 +88,12 @@ namespace VALVINOR.Adi.Service
                 if (value != data.VoltageAlarm)
                 {
                     data.VoltageAlarm = value;
-                    WriteDateToFile();
+                    WriteDataToFile();
                 }
             }
         }
 
-        private void WriteDateToFile()
+        private void WriteDataToFile()
         {
             this.serializer.SerializeToXml(this.data);
         }

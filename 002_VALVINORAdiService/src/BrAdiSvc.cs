@@ -67,7 +67,7 @@ namespace VALVINOR.Adi.Service
                         diskMonitor.ResetAlarms();
                     }
                     // SmartCycleTime is in hours, for example 24 gives one check a day.
-                    await Task.Delay(TimeSpan.FromHours((double)settings.SmartCycleTime), ct);
+                    await Task.Delay(TimeSpan.FromHours(settings.SmartCycleTime), ct);
                 } while (true);
             }
             catch (OperationCanceledException)

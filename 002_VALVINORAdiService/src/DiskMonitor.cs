@@ -174,7 +174,7 @@ namespace VALVINOR.Adi.Service
                 using (item)
                 {
                     string pnpDeviceId;
-                    Nvme nvme = new Nvme(Convert.ToString((item)["DeviceID"], CultureInfo.CurrentCulture));
+                    Nvme nvme = new Nvme(Convert.ToString(item["DeviceID"], CultureInfo.CurrentCulture));
                     bool isNvme = false;
 
                     // Check for NVMe
@@ -193,9 +193,9 @@ namespace VALVINOR.Adi.Service
                     
                     try
                     {
-                        deviceId = Convert.ToString((item)["DeviceID"], CultureInfo.CurrentCulture);
-                        pnpDeviceId = Convert.ToString((item)["PNPDeviceID"], CultureInfo.CurrentCulture);
-                        model = Convert.ToString((item)["Model"], CultureInfo.CurrentCulture).Trim();
+                        deviceId = Convert.ToString(item["DeviceID"], CultureInfo.CurrentCulture);
+                        pnpDeviceId = Convert.ToString(item["PNPDeviceID"], CultureInfo.CurrentCulture);
+                        model = Convert.ToString(item["Model"], CultureInfo.CurrentCulture).Trim();
                     }
                     catch (Exception)
                     {
@@ -216,7 +216,7 @@ namespace VALVINOR.Adi.Service
                             catch (Exception)
                             {
                                 // Fall-Back: get Model from WMI interface
-                                model = Convert.ToString((item)["Model"], CultureInfo.CurrentCulture).Trim();
+                                model = Convert.ToString(item["Model"], CultureInfo.CurrentCulture).Trim();
                             }
 
                             result = nvme.GetSmartErrorFlags();

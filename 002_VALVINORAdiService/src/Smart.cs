@@ -32,7 +32,7 @@ namespace VALVINOR.Adi.Service
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         private struct ST_ATTRIBUTE_ENTRY
         {
-            public byte attributId;
+            public byte attributeId;
             
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)] public byte[] statusFlags;
 
@@ -165,22 +165,22 @@ namespace VALVINOR.Adi.Service
                     // query set at that moment, so the order of Query assignments decides which
                     // class each enumerator walks. Collections and enumerators are disposed when
                     // this block is left.
-                    using ManagementObjectCollection collection = mos.Get();
-                    using System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator = collection.GetEnumerator();
+                    using ManagementObjectCollection dataCollection = mos.Get();
+                    using ManagementObjectCollection.ManagementObjectEnumerator dataEnumerator = dataCollection.GetEnumerator();
                     mos.Query = new SelectQuery("MSStorageDriver_FailurePredictThresholds");
-                    using ManagementObjectCollection collection2 = mos.Get();
-                    using System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator2 = collection2.GetEnumerator();
+                    using ManagementObjectCollection thresholdsCollection = mos.Get();
+                    using ManagementObjectCollection.ManagementObjectEnumerator thresholdsEnumerator = thresholdsCollection.GetEnumerator();
                     mos.Query = new SelectQuery("MSStorageDriver_FailurePredictStatus");
-                    using ManagementObjectCollection collection3 = mos.Get();
-                    using System.Management.ManagementObjectCollection.ManagementObjectEnumerator enumerator3 = collection3.GetEnumerator();
+                    using ManagementObjectCollection statusCollection = mos.Get();
+                    using ManagementObjectCollection.ManagementObjectEnumerator statusEnumerator = statusCollection.GetEnumerator();
 
-                    enumerator3.Reset();
+                    statusEnumerator.Reset();
                     ManagementObject predictFailureStatus = null;
                     try
                     {
-                        while (enumerator3.MoveNext())
+                        while (statusEnumerator.MoveNext())
                         {
-                            predictFailureStatus = enumerator3.Current as ManagementObject;
+                            predictFailureStatus = statusEnumerator.Current as ManagementObject;
                             // InstanceName is matched by substring against the PnP device id, and
                             // the first match wins.
                             if (Convert.ToString(predictFailureStatus["InstanceName"], CultureInfo.CurrentCulture).ToLower(CultureInfo.CurrentCulture).Contains(this.pnpDeviceId))
@@ -216,13 +216,13 @@ namespace VALVINOR.Adi.Service
                         }
                     }
 
-                    enumerator.Reset();
+                    dataEnumerator.Reset();
                     ManagementObject predictFailureData = null;
                     try
                     {
-                        while (enumerator.MoveNext())
+                        while (dataEnumerator.MoveNext())
                         {
-                            predictFailureData = enumerator.Current as ManagementObject;
+                            predictFailureData = dataEnumerator.Current as ManagementObject;
                             if (Convert.ToString(predictFailureData["InstanceName"], CultureInfo.CurrentCulture).ToLower(CultureInfo.CurrentCulture).Contains(this.pnpDeviceId))
                             {
                                 break;
@@ -245,11 +245,11 @@ namespace VALVINOR.Adi.Service
                         }
                     }
 
-                    enumerator2.Reset();
+                    thresholdsEnumerator.Reset();
                     ManagementObject predictFailureThresholds = null;
-                    while (enumerator2.MoveNext())
+                    while (thresholdsEnumerator.MoveNext())
                     {
-                        predictFailureThresholds = enumerator2.Current as ManagementObject;
+                        predictFailureThresholds = thresholdsEnumerator.Current as ManagementObject;
                         if (Convert.ToString(predictFailureThresholds["InstanceName"], CultureInfo.CurrentCulture).ToLower(CultureInfo.CurrentCulture).Contains(this.pnpDeviceId))
                         {
                             break;
@@ -321,9 +321,9 @@ namespace VALVINOR.Adi.Service
                     smartError = false;
                     foreach (ST_ATTRIBUTE_ENTRY entry in fdAttributes.DeviceAttributes.attributes)
                     {
-                        if (entry.attributId != 0)
+                        if (entry.attributeId != 0)
                         {
-                            attributes.Add(new SmartAttribute { Id = entry.attributId, Current = entry.attributeValue, RawData = entry.raw, Threshold = 0, IsOk = true, Worst = entry.worst });
+                            attributes.Add(new SmartAttribute { Id = entry.attributeId, Current = entry.attributeValue, RawData = entry.raw, Threshold = 0, IsOk = true, Worst = entry.worst });
                         }
                     }
 
