@@ -25,7 +25,7 @@ namespace VALVINOR.Hmi.Report.Cli
         {
             try
             {
-                Console.WriteLine(string.Format("{0} V{1}", ((AssemblyTitleAttribute)Assembly.GetExecutingAssembly().GetCustomAttribute(typeof(AssemblyTitleAttribute))).Title, Assembly.GetExecutingAssembly().GetName().Version));
+                Console.WriteLine(string.Format("{0} V{1}", Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyTitleAttribute>().Title, Assembly.GetExecutingAssembly().GetName().Version));
                 Console.WriteLine();
 
                 string fileName;
