@@ -79,7 +79,7 @@ namespace VALVINOR.Adi.Service
 
                 // Items 0 to 3 are probed on every present module; a failed read for an item
                 // leaves its existing state untouched.
-                for (var itemNumber = (byte)0; itemNumber < 4; itemNumber++)
+                for (var itemNumber = (byte)0; itemNumber < NativeMethods.MaxItems; itemNumber++)
                 {
                     if (settings.DataTransferActive)
                     {
@@ -175,7 +175,7 @@ namespace VALVINOR.Adi.Service
                                     continue;
                                 }
 
-                                for (var itemNumber = (byte)0; itemNumber < 4; itemNumber++)
+                                for (var itemNumber = (byte)0; itemNumber < NativeMethods.MaxItems; itemNumber++)
                                 {
                                     if (settings.DataTransferActive)
                                     {
