@@ -47,8 +47,8 @@ namespace VALVINOR.Hmi.Report.Library
     /// </summary>
     protected static String ConvertToHex(Byte[] rawData, Boolean showPrintable)
     {
-      Int32 ffstart = 0;
-      Int32 zerostart = 0;
+      Int32 numberOf0xffBytes = 0;
+      Int32 numberOf0x00Bytes = 0;
       Int32 length = rawData.Length;
       if (length > 256)
       {
@@ -60,12 +60,12 @@ namespace VALVINOR.Hmi.Report.Library
             break;
           }
 
-          ffstart++;
+          numberOf0xffBytes++;
           length = i;
         }
       }
       // Zero trimming runs only when no FF tail was found, so just one summary line is added.
-      if (length > 256 && ffstart == 0)
+      if (length > 256 && numberOf0xffBytes == 0)
       {
         for (Int32 i = length - 1; i >= 256; i--)
         {
@@ -74,7 +74,7 @@ namespace VALVINOR.Hmi.Report.Library
             break;
           }
 
-          zerostart++;
+          numberOf0x00Bytes++;
           length = i;
         }
       }
@@ -139,15 +139,15 @@ namespace VALVINOR.Hmi.Report.Library
       {
         result.Append(chars);
       }
-      if (ffstart != 0)
+      if (numberOf0xffBytes != 0)
       {
         result.Append(Environment.NewLine);
-        result.AppendFormat(CultureInfo.CurrentCulture, "(remaining {0} bytes are FF)", ffstart);
+        result.AppendFormat(CultureInfo.CurrentCulture, "(remaining {0} bytes are FF)", numberOf0xffBytes);
       }
-      else if (zerostart != 0)
+      else if (numberOf0x00Bytes != 0)
       {
         result.Append(Environment.NewLine);
-        result.AppendFormat(CultureInfo.CurrentCulture, "(remaining {0} bytes are 00)", zerostart);
+        result.AppendFormat(CultureInfo.CurrentCulture, "(remaining {0} bytes are 00)", numberOf0x00Bytes);
       }
 
       return result.ToString();

@@ -171,7 +171,7 @@ namespace VALVINOR.Hmi.Report.Library
             var wasFound = false;
             // Both keys are disposed together. The inner one may be null, which a using statement
             // tolerates.
-            using (RegistryKey view32or64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, use32Bit ? (RegistryView.Registry32) : (RegistryView.Default)))
+            using (RegistryKey view32or64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, use32Bit ? RegistryView.Registry32 : RegistryView.Default))
             using (RegistryKey regKey = view32or64.OpenSubKey(string.Format(CultureInfo.CurrentCulture, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0}", applicationName)))
             {
                 if (regKey == null)
@@ -338,7 +338,7 @@ namespace VALVINOR.Hmi.Report.Library
                 // written as is.
                 report.WriteItemResult(System.Diagnostics.FileVersionInfo.GetVersionInfo(fileName).FileVersion, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
-            catch (System.IO.FileNotFoundException)
+            catch (FileNotFoundException)
             {
                 report.WriteItemResult("Could not find file '" + fileName + "'.", ReportWriter.ErrorValue.Failed, ReportWriter.ItemFormat.String);
             }
@@ -354,7 +354,7 @@ namespace VALVINOR.Hmi.Report.Library
             try
             {
                 report.OpenNewItem(Resources.ReportGroupDriverAndToolsItemModifiedName, null);
-                if (System.IO.File.Exists(fileName))
+                if (File.Exists(fileName))
                 {
                     // Last-write time is local time in a fixed invariant format, for example
                     // 2021-03-05 14:07:09.
@@ -381,7 +381,7 @@ namespace VALVINOR.Hmi.Report.Library
                 // writer.
                 report.WriteItemResult(new FileInfo(fileName).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
             }
-            catch (System.IO.FileNotFoundException)
+            catch (FileNotFoundException)
             {
                 report.WriteItemResult("Could not find file '" + fileName + "'.", ReportWriter.ErrorValue.Failed, ReportWriter.ItemFormat.String);
             }
@@ -404,7 +404,7 @@ namespace VALVINOR.Hmi.Report.Library
             {
                 return false;
             }
-            return System.IO.File.Exists(Path.Combine(installPath, fileName));
+            return File.Exists(Path.Combine(installPath, fileName));
         }
 
         /// <summary>
@@ -450,7 +450,7 @@ namespace VALVINOR.Hmi.Report.Library
         /// </summary>
         private static bool SystemFileExists(string fileName)
         {
-            return System.IO.File.Exists(Path.Combine(
+            return File.Exists(Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.System), fileName));
         }
 
@@ -762,7 +762,7 @@ namespace VALVINOR.Hmi.Report.Library
                     // enum names.
                     string startType = sc.StartType.ToString();
                     report.OpenNewItem(Resources.ReportGroupDriverAndToolsItemStartupTypeName, null);
-                    report.WriteItemResult(startType, startType != System.ServiceProcess.ServiceStartMode.Automatic.ToString() ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                    report.WriteItemResult(startType, startType != ServiceStartMode.Automatic.ToString() ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                     report.CloseItem();                    
                 }
             }

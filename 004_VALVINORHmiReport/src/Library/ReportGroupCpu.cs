@@ -56,36 +56,36 @@ namespace VALVINOR.Hmi.Report.Library
    {
     // One set of items is written per Win32_Processor instance, so a multi-socket system repeats
     // the whole block, including the board type.
-    foreach (ManagementObject obj in processors)
-    using (obj)
+    foreach (ManagementObject processor in processors)
+    using (processor)
     {
      // CPU name
      report.OpenNewItem(Properties.Resources.ReportGroupCpuItemCpuNameName, null);
      // The indexer returns null when WMI leaves a property empty, and ToString then throws; the
      // same holds for the other properties read here.
-     report.WriteItemResult(obj["Name"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+     report.WriteItemResult(processor["Name"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
      report.CloseItem();
      
      // CPU ID
      report.OpenNewItem(Properties.Resources.ReportGroupCpuItemCpuIdName, null);
-     report.WriteItemResult(obj["Caption"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+     report.WriteItemResult(processor["Caption"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
      report.CloseItem();
      
      // CPU vendor
      report.OpenNewItem(Properties.Resources.ReportGroupCpuItemVendorName, null);
-     report.WriteItemResult(obj["Manufacturer"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+     report.WriteItemResult(processor["Manufacturer"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
      report.CloseItem();
      
      // CPU speed
      report.OpenNewItem(Properties.Resources.ReportGroupCpuItemSpeedName, null);
      // MaxClockSpeed is reported in MHz, which is why the Mhz format is used instead of a plain
      // number.
-     report.WriteItemResult(obj["MaxClockSpeed"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Mhz);
+     report.WriteItemResult(processor["MaxClockSpeed"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Mhz);
      report.CloseItem();
      
      // CPU number of cores
      report.OpenNewItem(Properties.Resources.ReportGroupCpuItemCoresName, null);
-     report.WriteItemResult(obj["NumberOfCores"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
+     report.WriteItemResult(processor["NumberOfCores"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
      report.CloseItem();
      
      // The native library may be absent on general-purpose PCs; the WMI items above are still
@@ -99,11 +99,11 @@ namespace VALVINOR.Hmi.Report.Library
       {
        // board type
        report.OpenNewItem(Properties.Resources.ReportGroupCpuItemBoardTypeName, null);
-       if (NativeMethods.AdiGetHardwareValue(HardwareValue.CpuBoardType, out CpuBoardType valHardwareValue))
+       if (NativeMethods.AdiGetHardwareValue(HardwareValue.CpuBoardType, out CpuBoardType boardType))
        {
-        report.WriteItemResult(valHardwareValue.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+        report.WriteItemResult(boardType.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
        }
-       else if(NativeMethods.AdiGetLastError() == 0x00000057)  // ERROR_INVALID_PARAMETER
+       else if(NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiInvalidParameter)  // ERROR_INVALID_PARAMETER
        {
         report.WriteItemResult(Properties.Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
        }
@@ -138,25 +138,25 @@ namespace VALVINOR.Hmi.Report.Library
 
     // CPU Temperature
 
-    if (NativeMethods.AdiGetTemperature(TemperatureValue.CpuInternal, out sbyte iSystem))
+    if (NativeMethods.AdiGetTemperature(TemperatureValue.CpuInternal, out sbyte temp))
     {
      report.AddNewCategory(Properties.Resources.ReportGroupCpuCategoryTemp, null);
      report.OpenNewItem(Properties.Resources.ReportGroupCpuItemTempName, null);
      
      // The alarm flag only raises the item to a warning; a missing alarm reading must not hide a
      // valid temperature.
-     if (!NativeMethods.AdiGetAlarm(AlarmValue.CpuTemp, out bool bCPUTempAlarm))
+     if (!NativeMethods.AdiGetAlarm(AlarmValue.CpuTemp, out bool alarm))
      {
-      bCPUTempAlarm = false;  // alarm value is not available on all systems
+      alarm = false;  // alarm value is not available on all systems
      }
      // The reading is an sbyte, so the "F2" format only adds two zero decimals, for example 45
      // becomes "45.00" in an invariant-style culture.
-     report.WriteItemResult(iSystem.ToString("F2", CultureInfo.CurrentCulture),
-      bCPUTempAlarm ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No,
+     report.WriteItemResult(temp.ToString("F2", CultureInfo.CurrentCulture),
+      alarm ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No,
       ReportWriter.ItemFormat.DegreeCentigrade);
      report.CloseItem();
     }
-    else if (NativeMethods.AdiGetLastError() != 0x00000057)
+    else if (NativeMethods.AdiGetLastError() != (int)Win32ErrorCode.AdiInvalidParameter)
     {
      // ERROR_INVALID_PARAMETER
 

@@ -80,7 +80,7 @@ namespace VALVINOR.Hmi.Report.Library
 
    // The connect-state query fills this buffer with the display's identification data; 256 bytes
    // covers the base block plus one extension.
-   byte[] puniEDID = new byte[256];
+   byte[] edidData = new byte[NativeMethods.DviSettingsSize];
       
    FactoryValue valConnectState = FactoryValue.Dvi1Settings;
    FactoryValue valHSize = FactoryValue.Dvi1DisplayHorizontalResolution;
@@ -110,7 +110,7 @@ namespace VALVINOR.Hmi.Report.Library
    
    // The item opened above is closed on every branch, so each channel produces a connected item
    // even when the query fails.
-   if (NativeMethods.AdiGetFactoryValue(valConnectState, puniEDID))
+   if (NativeMethods.AdiGetFactoryValue(valConnectState, edidData))
    {
     report.WriteItemResult(Properties.Resources.Yes, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
     report.CloseItem();
@@ -120,7 +120,7 @@ namespace VALVINOR.Hmi.Report.Library
     report.OpenNewItem(Properties.Resources.ReportGroupDviItemPanelTypeName, null);
     
     // own-brand display is connected
-    if (puniEDID[8] == 0x0A && puniEDID[9] == 0xB2)
+    if (edidData[8] == 0x0A && edidData[9] == 0xB2)
     {
      // Bytes 8 and 9 hold the manufacturer ID of the identification data, which decides the panel
      // type shown.
@@ -160,7 +160,7 @@ namespace VALVINOR.Hmi.Report.Library
 
     report.OpenNewItem(Properties.Resources.ReportGroupItemRawDataName, Properties.Resources.ReportGroupItemRawDataDesc);
     // The full buffer is dumped even if the display returned fewer bytes.
-    report.WriteItemResult(ConvertToHex(puniEDID, true), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
+    report.WriteItemResult(ConvertToHex(edidData, true), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
     report.CloseItem();
    }
    else if (NativeMethods.AdiGetLastError() == 0x0000048F)  // ERROR_DEVICE_NOT_CONNECTED

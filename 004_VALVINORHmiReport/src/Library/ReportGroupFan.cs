@@ -43,39 +43,39 @@ namespace VALVINOR.Hmi.Report.Library
     return;
    }
 
-   bool bCreated = false;
+   bool reportGroupCreated = false;
    
    // CPU fan mode
-   if (NativeMethods.AdiGetFanValue(FanValue.MinimumSpeed, out byte iCPUFanMinRPM))
+   if (NativeMethods.AdiGetFanValue(FanValue.MinimumSpeed, out byte cpuFanMinSpeed))
    {
     report.AddNewGroup(Properties.Resources.ReportGroupFanGroupName, Properties.Resources.ReportGroupFanGroupDescription, null, null);
     report.OpenNewItem(Properties.Resources.ReportGroupFanItemFanMinSpeedName, null);
     // A minimum of 0 means automatic control; other values are a percentage, for example 30 shows
     // as "30%".
-    report.WriteItemResult(iCPUFanMinRPM == 0 ? "Auto" : $"{iCPUFanMinRPM}%", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+    report.WriteItemResult(cpuFanMinSpeed == 0 ? "Auto" : $"{cpuFanMinSpeed}%", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
     report.CloseItem();
     
-    bCreated = true;
+    reportGroupCreated = true;
    }
    
    // bus fan mode
-   if (NativeMethods.AdiGetFanValue(FanValue.MinimumSpeed2, out byte iBusFanSpeed))
+   if (NativeMethods.AdiGetFanValue(FanValue.MinimumSpeed2, out byte busFanMinSpeed))
    {
     // The group may not exist yet when the CPU fan value was unavailable but the bus fan value is
     // readable.
-    if (!bCreated)
+    if (!reportGroupCreated)
     {
      report.AddNewGroup(Properties.Resources.ReportGroupFanGroupName, Properties.Resources.ReportGroupFanGroupDescription, null, null);
-     bCreated = true;
+     reportGroupCreated = true;
     }
     
     report.OpenNewItem(Properties.Resources.ReportGroupFanItemBusFanMinSpeedName, null);
-    report.WriteItemResult(iBusFanSpeed == 0 ? "Auto" : $"{iBusFanSpeed}%", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+    report.WriteItemResult(busFanMinSpeed == 0 ? "Auto" : $"{busFanMinSpeed}%", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
     report.CloseItem();
    }
    
    // close group if any information were added
-   if (bCreated)
+   if (reportGroupCreated)
    {
     // CloseGroup must only match an opened group; closing when nothing was added would unbalance
     // the report.

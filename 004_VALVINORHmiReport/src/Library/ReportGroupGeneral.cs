@@ -143,9 +143,9 @@ namespace VALVINOR.Hmi.Report.Library
      
      report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemKeyCfgKeyLayerName,
       Properties.Resources.ReportGroupGeneralItemKeyCfgKeyLayerDesc);
-     if (NativeMethods.AdiGetKeyLayer(out byte iKeyLayerNumber))
+     if (NativeMethods.AdiGetKeyLayer(out byte keyLayer))
      {
-      report.WriteItemResult(iKeyLayerNumber.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
+      report.WriteItemResult(keyLayer.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
      }
      else
      {
@@ -271,11 +271,11 @@ namespace VALVINOR.Hmi.Report.Library
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemSystemDataName, null);
    // GetTempFileName creates an empty file, so it exists even if the upload fails and must always
    // be deleted afterwards.
-   string strFile = Path.GetTempFileName();
-   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.System, null, IntPtr.Zero))
+   string tmpFile = Path.GetTempFileName();
+   if (NativeMethods.AdiUploadFile(tmpFile, DeviceDataType.System, null, IntPtr.Zero))
    {
     // Only the size of the uploaded data is reported, not its contents.
-    report.WriteItemResult(new FileInfo(strFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
+    report.WriteItemResult(new FileInfo(tmpFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
    }
    else
    {
@@ -283,37 +283,37 @@ namespace VALVINOR.Hmi.Report.Library
     report.WriteItemResult(Properties.Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
    }
    // If the upload or FileInfo throws, this delete is skipped and the temp file remains.
-   File.Delete(strFile);
+   File.Delete(tmpFile);
    report.CloseItem();
 
    // extended system data 
 
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemSystemData2Name, null);
-   strFile = Path.GetTempFileName();
-   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.System2, null, IntPtr.Zero))
+   tmpFile = Path.GetTempFileName();
+   if (NativeMethods.AdiUploadFile(tmpFile, DeviceDataType.System2, null, IntPtr.Zero))
    {
-    report.WriteItemResult(new FileInfo(strFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
+    report.WriteItemResult(new FileInfo(tmpFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
    }
    else
    {
     report.WriteItemResult(Properties.Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
    }
-   File.Delete(strFile);
+   File.Delete(tmpFile);
    report.CloseItem();
 
    // PS user settings 
 
    report.OpenNewItem(Properties.Resources.ReportGroupGeneralItemSystemData3Name, null);
-   strFile = Path.GetTempFileName();
-   if (NativeMethods.AdiUploadFile(strFile, DeviceDataType.System3, null, IntPtr.Zero))
+   tmpFile = Path.GetTempFileName();
+   if (NativeMethods.AdiUploadFile(tmpFile, DeviceDataType.System3, null, IntPtr.Zero))
    {
-    report.WriteItemResult(new FileInfo(strFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
+    report.WriteItemResult(new FileInfo(tmpFile).Length.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Bytes);
    }
    else
    {
     report.WriteItemResult(Properties.Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
    }
-   File.Delete(strFile);
+   File.Delete(tmpFile);
    report.CloseItem();
 
   }

@@ -32,13 +32,13 @@ namespace VALVINOR.Hmi.Report.Library
         {
             report.AddNewGroup(Properties.Resources.ReportGroupMemoryGroupName, Properties.Resources.ReportGroupMemoryGroupDescription, Properties.Resources.ReportGroupMemoryCategoryPhysicalMem, null);
 
-            using (var s = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_OperatingSystem")))
-            using (var result = s.Get())
+            using (var searcher = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_OperatingSystem")))
+            using (var result = searcher.Get())
             {
                 foreach (var managementBaseObject in result)
                 using (managementBaseObject)
                 {
-                    var m = (ManagementObject)managementBaseObject;
+                    var operatingSystem = (ManagementObject)managementBaseObject;
 
                     #region Physical Memory: Total
 
@@ -46,7 +46,7 @@ namespace VALVINOR.Hmi.Report.Library
 
                     // TotalVisibleMemorySize is in KB. For example, 8,388,608 KB is above the
                     // threshold and is shown as 8.00 GB. 524,288 KB is shown as 512 MB.
-                    var memVal = Convert.ToUInt64(m["TotalVisibleMemorySize"], CultureInfo.CurrentCulture);
+                    var memVal = Convert.ToUInt64(operatingSystem["TotalVisibleMemorySize"], CultureInfo.CurrentCulture);
                     // Values over 1,048,576 KB are shown as GB with two decimals. Anything smaller
                     // is divided by 1024 and shown as MB, without fixed rounding.
                     if (memVal > memorySize1gb)
@@ -62,7 +62,7 @@ namespace VALVINOR.Hmi.Report.Library
 
                     report.OpenNewItem(Properties.Resources.ReportGroupMemoryItemPhysicalMemFreeName, null);
 
-                    var freeMemVal = Convert.ToUInt64(m["FreePhysicalMemory"], CultureInfo.CurrentCulture);
+                    var freeMemVal = Convert.ToUInt64(operatingSystem["FreePhysicalMemory"], CultureInfo.CurrentCulture);
                     if (freeMemVal > memorySize1gb)
                         report.WriteItemResult($"{freeMemVal / (memorySize1gb * 1f):F2}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
                     else
@@ -92,7 +92,7 @@ namespace VALVINOR.Hmi.Report.Library
                     // A zero paging-file size is the only signal for "disabled". In that case the
                     // total, free and load items are skipped, which also avoids dividing by zero
                     // in the load formula.
-                    var pageFileVal = Convert.ToUInt64(m["SizeStoredInPagingFiles"], CultureInfo.CurrentCulture);
+                    var pageFileVal = Convert.ToUInt64(operatingSystem["SizeStoredInPagingFiles"], CultureInfo.CurrentCulture);
                     if (pageFileVal > 0)
                         report.WriteItemResult(Properties.Resources.Enabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
                     else
@@ -117,11 +117,11 @@ namespace VALVINOR.Hmi.Report.Library
 
                         report.OpenNewItem(Properties.Resources.ReportGroupMemoryItemPageFileFreeName, null);
 
-                        var pageMemVal = Convert.ToUInt64(m["FreeSpaceInPagingFiles"], CultureInfo.CurrentCulture);
-                        if (pageMemVal > memorySize1gb)
-                            report.WriteItemResult($"{pageMemVal / (memorySize1gb * 1f):F2}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
+                        var freePageFileVal = Convert.ToUInt64(operatingSystem["FreeSpaceInPagingFiles"], CultureInfo.CurrentCulture);
+                        if (freePageFileVal > memorySize1gb)
+                            report.WriteItemResult($"{freePageFileVal / (memorySize1gb * 1f):F2}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
                         else
-                            report.WriteItemResult($"{pageMemVal / 1024f}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.MegaByte);
+                            report.WriteItemResult($"{freePageFileVal / 1024f}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.MegaByte);
 
                         report.CloseItem();
 
@@ -132,7 +132,7 @@ namespace VALVINOR.Hmi.Report.Library
                         report.OpenNewItem(Properties.Resources.ReportGroupMemoryItemPageFileLoadName, null);
                         // Like the physical load, this relies on free space never exceeding the
                         // paging-file size. Otherwise the unsigned subtraction wraps around.
-                        report.WriteItemResult($"{Math.Round((pageFileVal - pageMemVal) * 1.0 / pageFileVal * 100)}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Percent);
+                        report.WriteItemResult($"{Math.Round((pageFileVal - freePageFileVal) * 1.0 / pageFileVal * 100)}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Percent);
                         report.CloseItem();
 
                         #endregion
@@ -143,7 +143,7 @@ namespace VALVINOR.Hmi.Report.Library
                     report.AddNewCategory(Properties.Resources.ReportGroupMemoryCategoryVirtualMem, null);
                     report.OpenNewItem(Properties.Resources.ReportGroupMemoryItemVirtualMemTotalName, null);
 
-                    var totVirtMemVal = Convert.ToUInt64(m["TotalVirtualMemorySize"], CultureInfo.CurrentCulture);
+                    var totVirtMemVal = Convert.ToUInt64(operatingSystem["TotalVirtualMemorySize"], CultureInfo.CurrentCulture);
                     if (totVirtMemVal > memorySize1gb)
                         report.WriteItemResult($"{totVirtMemVal / (memorySize1gb * 1f):F2}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
                     else
@@ -157,7 +157,7 @@ namespace VALVINOR.Hmi.Report.Library
 
                     report.OpenNewItem(Properties.Resources.ReportGroupMemoryItemVirtualMemFreeName, null);
 
-                    var freeVirtMemVal = Convert.ToUInt64(m["FreeVirtualMemory"], CultureInfo.CurrentCulture);
+                    var freeVirtMemVal = Convert.ToUInt64(operatingSystem["FreeVirtualMemory"], CultureInfo.CurrentCulture);
                     if (freeVirtMemVal > memorySize1gb)
                         report.WriteItemResult($"{freeVirtMemVal / (memorySize1gb * 1f):F2}", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
                     else

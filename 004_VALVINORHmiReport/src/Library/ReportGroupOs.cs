@@ -526,7 +526,7 @@ namespace VALVINOR.Hmi.Report.Library
             // Secure Boot is only reported on UEFI systems. Legacy BIOS has no such state.
             if (firmware == FirmwareType.Uefi)
             {
-                using (var key = Registry.LocalMachine.OpenSubKey($@"System\CurrentControlSet\Control\SecureBoot\State"))
+                using (var key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\SecureBoot\State"))
                 {
                     report.OpenNewItem(Properties.Resources.ReportGroupOsItemSecureBootName, null);
 

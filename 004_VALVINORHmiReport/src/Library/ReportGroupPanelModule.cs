@@ -90,14 +90,14 @@ namespace VALVINOR.Hmi.Report.Library
             }
 
             // Panel module or local panel (PanelType == Panel) or mobile panel controller (PanelType == Controller)?
-            bool isPanel = false;
+            bool isLocalPanel = false;
             // A linked panel that is not local gets only the short status group, and only once,
-            // through Module0. isPanel stays false when the linked query fails, which leads to the
+            // through Module0. isLocalPanel stays false when the linked query fails, which leads to the
             // Module2 check below.
-            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLinked, out bool isAvailable) && isAvailable)
+            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLinked, out bool panelLinked) && panelLinked)
             {
                 // A failed PanelIsLocal query is handled the same as a non-local panel.
-                if (!NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLocal, out isPanel) || !isPanel)
+                if (!NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLocal, out isLocalPanel) || !isLocalPanel)
                 {
                     // Only Module0 writes the short group, so a panel with several modules does
                     // not get repeated status groups.
@@ -116,7 +116,7 @@ namespace VALVINOR.Hmi.Report.Library
             }
 
             // Panel module, local panel or mobile panel controller.
-            if (!isPanel && this.moduleNumber != PanelModuleNumber.Conv)
+            if (!isLocalPanel && this.moduleNumber != PanelModuleNumber.Conv)
             {
                 return;
             }
@@ -228,12 +228,12 @@ namespace VALVINOR.Hmi.Report.Library
         [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", MessageId = "System.ComponentModel.Win32Exception.#ctor(System.Int32)", Justification = "Not needed.")]
         private void CommonInfo()
         {
-            // The link item shows the PanelIsLocal value. When that query fails, `panel` is false
+            // The link item shows the PanelIsLocal value. When that query fails, `panelLocal` is false
             // and the lock items are skipped.
             report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemPanelLinkedName);
-            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLocal, out bool panel))
+            if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLocal, out bool panelLocal))
             {
-                report.WriteItemResult(panel ? Properties.Resources.Yes : Properties.Resources.No, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
+                report.WriteItemResult(panelLocal ? Properties.Resources.Yes : Properties.Resources.No, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.YesNo);
             }
             else
             {
@@ -246,7 +246,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // Lock state and lock time are only meaningful for a local panel, so nothing more is
             // written otherwise.
-            if (!panel)
+            if (!panelLocal)
             {
                 return;
             }
@@ -300,9 +300,9 @@ namespace VALVINOR.Hmi.Report.Library
 
                 // FPGA firmware version.
                 report.OpenNewItem(name: Properties.Resources.ReportGroupItemFpgaVersionName);
-                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.Version, panelNumber, moduleNumber, 0, out string revision))
+                if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.Version, panelNumber, moduleNumber, 0, out string fwVer))
                 {
-                    report.WriteItemResult(revision, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                    report.WriteItemResult(fwVer, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 }
                 else
                 {
@@ -502,18 +502,18 @@ namespace VALVINOR.Hmi.Report.Library
         {
             // The statistics category is added only when the first counter is read successfully,
             // so a module with no statistics gets no empty category.
-            bool infoValid = false;
+            bool categoryOpen = false;
 
             // Statistic information for each index
-            for (byte idx = 0; idx < 4; idx++)
+            for (byte idx = 0; idx < NativeMethods.MaxItems; idx++)
             {
                 // Power on counters
                 if (NativeMethods.AdiGetPanelModuleStatisticsValue(ModuleStatisticsValue.OnCycles, panelNumber, moduleNumber, idx, out uint counter))
                 {
-                    if (!infoValid)
+                    if (!categoryOpen)
                     {
                         report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryStatistics);
-                        infoValid = true;
+                        categoryOpen = true;
                     }
 
                     // Index 1 holds backlight counters. All other indexes are labelled as power-on
@@ -561,32 +561,32 @@ namespace VALVINOR.Hmi.Report.Library
         {
             // As with statistics, the temperatures category is created only on the first sensor
             // that can be read.
-            bool infoValid = false;
+            bool categoryOpen = false;
 
             // Temperature information for each index
-            for (byte idx = 0; idx < 4; idx++)
+            for (byte idx = 0; idx < NativeMethods.MaxItems; idx++)
             {
                 // Temperature
                 if (NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Temperature, panelNumber, moduleNumber, idx, out float curTemp))
                 {
-                    if (!infoValid)
+                    if (!categoryOpen)
                     {
                         report.AddNewCategoryWithManualSubCats(Properties.Resources.ReportGroupPanelModuleCategoryTemperatures);
-                        infoValid = true;
+                        categoryOpen = true;
                     }
 
                     // Subcategories are numbered from 1, so sensor index 0 is shown as sensor 1.
                     report.AddNewSubCategory(string.Format(CultureInfo.CurrentCulture, Properties.Resources.ReportGroupPanelModuleSubcategoryTempX, idx + 1));
 
-                    if (!NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Alarm, panelNumber, moduleNumber, idx, out bool errValue))
+                    if (!NativeMethods.AdiGetPanelModuleTemperatureValue(ModuleTemperatureValue.Alarm, panelNumber, moduleNumber, idx, out bool alarm))
                     {
                         // An unreadable error flag is treated as no error, so the temperature is
                         // shown as valid.
-                        errValue = false;
+                        alarm = false;
                     }
 
                     report.OpenNewItem(name: Properties.Resources.ReportGroupItemTempCurrentName, description: Properties.Resources.ReportGroupItemTempCurrentDesc);
-                    report.WriteItemResult(curTemp.ToString("F2", CultureInfo.CurrentCulture), errValue ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.DegreeCentigrade);
+                    report.WriteItemResult(curTemp.ToString("F2", CultureInfo.CurrentCulture), alarm ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.DegreeCentigrade);
                     report.CloseItem();
 
                     // Temperature state
@@ -594,7 +594,7 @@ namespace VALVINOR.Hmi.Report.Library
                     report.OpenNewItem(name: Properties.Resources.ReportGroupItemTempStateName, description: Properties.Resources.ReportGroupItemTempStateDesc);
                     // The error flag is taken from the current-temperature read and also marks the
                     // state item.
-                    report.WriteItemResult(GetTemperatureStateName(state), errValue ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                    report.WriteItemResult(GetTemperatureStateName(state), alarm ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                     report.CloseItem();
 
                     // Temperature log information
@@ -757,7 +757,7 @@ namespace VALVINOR.Hmi.Report.Library
             {
                 // Error 50 means the display settings are not supported, so the whole display
                 // category is left out, including brightness.
-                if (NativeMethods.AdiGetLastError() == /*ERROR_NOT_SUPPORTED*/50)
+                if (NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiNotSupported)
                 {
                     // Is not a local panel, don't display
                     return;
@@ -779,7 +779,7 @@ namespace VALVINOR.Hmi.Report.Library
             {
                 report.WriteItemResult(value.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Percent);
             }
-            else if (NativeMethods.AdiGetLastError() == /*ERROR_NOT_SUPPORTED*/50)
+            else if (NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiNotSupported)
             {
                 // Unsupported brightness is reported as not available rather than as a failure.
                 report.WriteItemResult(Properties.Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
@@ -801,7 +801,7 @@ namespace VALVINOR.Hmi.Report.Library
                 {
                     report.WriteItemResult(string.Format("{0} ({1})", value, isAutomatic ? "Auto" : "Manual"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 }
-                else if (NativeMethods.AdiGetLastError() == /*ERROR_NOT_SUPPORTED*/50)
+                else if (NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiNotSupported)
                 {
                     report.WriteItemResult(Properties.Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 }
@@ -821,7 +821,7 @@ namespace VALVINOR.Hmi.Report.Library
                     {
                         report.WriteItemResult(value.ToString(CultureInfo.CurrentCulture), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                     }
-                    else if (NativeMethods.AdiGetLastError() == /*ERROR_NOT_SUPPORTED*/50)
+                    else if (NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiNotSupported)
                     {
                         report.WriteItemResult(Properties.Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                     }
@@ -894,7 +894,7 @@ namespace VALVINOR.Hmi.Report.Library
                 // Key matrix
                 report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemKeyMatrixName, description: Properties.Resources.ReportGroupPanelModuleItemKeyMatrixDesc);
                 // The key matrix is read into a fixed 16-byte buffer.
-                byte[] keyMatrix = new byte[16];
+                byte[] keyMatrix = new byte[NativeMethods.KeyMatrixSize];
                 if (NativeMethods.AdiGetKeyMatrix(keyMatrix))
                 {
                     report.WriteItemResult(ConvertToHex(keyMatrix, false), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
@@ -937,26 +937,26 @@ namespace VALVINOR.Hmi.Report.Library
             if (ledCount > 0)
             {
                 // Are mulitple LED matrixes supported
-                if (!NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.SupportMultiLedMatrix, out bool ledMatrixSupported))
+                if (!NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.SupportMultiLedMatrix, out bool multiLedMatrixSupported))
                 {
                     // If the capability cannot be read, only the first LED matrix is dumped.
-                    ledMatrixSupported = false;
+                    multiLedMatrixSupported = false;
                 }
 
                 // Up to four LED matrices are dumped, but only matrix 0 unless multiple matrices
                 // are supported.
-                for (byte nr = 0; nr < 4; nr++)
+                for (byte ledMatrixIndex = 0; ledMatrixIndex < NativeMethods.MaxLayers; ledMatrixIndex++)
                 {
-                    if (nr > 0 && !ledMatrixSupported)
+                    if (ledMatrixIndex > 0 && !multiLedMatrixSupported)
                     {
                         break;
                     }
 
                     // Matrix numbers in the report start at 1.
-                    report.OpenNewItem(name: string.Format(CultureInfo.CurrentCulture, Properties.Resources.ReportGroupPanelModuleItemLedMatrixName, nr + 1), description: Properties.Resources.ReportGroupPanelModuleItemLedMatrixDesc);
+                    report.OpenNewItem(name: string.Format(CultureInfo.CurrentCulture, Properties.Resources.ReportGroupPanelModuleItemLedMatrixName, ledMatrixIndex + 1), description: Properties.Resources.ReportGroupPanelModuleItemLedMatrixDesc);
                     // Each LED matrix is read into a fixed 32-byte buffer.
-                    byte[] matrix = new byte[32];
-                    if (NativeMethods.AdiGetLedMatrix(nr, matrix))
+                    byte[] matrix = new byte[NativeMethods.LedMatrixSize];
+                    if (NativeMethods.AdiGetLedMatrix(ledMatrixIndex, matrix))
                     {
                         report.WriteItemResult(ConvertToHex(matrix, false), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
                     }

@@ -41,7 +41,7 @@ namespace VALVINOR.Hmi.Report.Library
             {
                 // A failed device type read and a default device type are both treated as "no
                 // hardware", and the report section is skipped without an error entry.
-                if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == default(DeviceType))
+                if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == DeviceType.Unknown)
                 {
                     return;
                 }
@@ -55,12 +55,12 @@ namespace VALVINOR.Hmi.Report.Library
 
             // A failed presence read counts as "not present", so the module is skipped rather than
             // reported with errors.
-            if (!NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.Present, this.moduleNumber, 0, out var hardwareOk))
+            if (!NativeMethods.AdiGetModuleHardwareValue(ModuleHardwareValue.Present, this.moduleNumber, 0, out var moduleAvailable))
             {
-                hardwareOk = false;
+                moduleAvailable = false;
             }
 
-            if (!hardwareOk)
+            if (!moduleAvailable)
             {
                 return;
             }
@@ -130,11 +130,11 @@ namespace VALVINOR.Hmi.Report.Library
                 this.report.CloseItem();
 
                 this.report.OpenNewItem(Resources.ReportGroupItemFpgaCrcStateName, null);
-                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.CrcInfo, this.moduleNumber, 0, out bool crcState))
+                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.CrcInfo, this.moduleNumber, 0, out bool crcError))
                 {
                     // A true CRC state means a CRC error. That is why it selects both the error
                     // text and the Failed flag.
-                    this.report.WriteItemResult(crcState ? Resources.ReportGroupItemFpgaCrcError : Resources.ReportGroupItemFpgaCrcOk, crcState ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                    this.report.WriteItemResult(crcError ? Resources.ReportGroupItemFpgaCrcError : Resources.ReportGroupItemFpgaCrcOk, crcError ? ReportWriter.ErrorValue.Failed : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 }
                 else
                 {
@@ -166,7 +166,7 @@ namespace VALVINOR.Hmi.Report.Library
             {
                 this.report.WriteItemResult(dataVersion, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
-            else if (NativeMethods.AdiGetLastError() == 87 || NativeMethods.AdiGetLastError() == 50 || NativeMethods.AdiGetLastError() == 23)
+            else if (NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiInvalidParameter || NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiNotSupported || NativeMethods.AdiGetLastError() == 23)
             {
                 this.report.WriteItemResult(Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
@@ -277,14 +277,14 @@ namespace VALVINOR.Hmi.Report.Library
                 // whose length comes from that size.
                 if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.Settings, this.moduleNumber, 0, rawData))
                 {
-                    this.report.WriteItemResult(ReportGroup.ConvertToHex(rawData, true), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
+                    this.report.WriteItemResult(ConvertToHex(rawData, true), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
                 }
                 else
                 {
                     this.report.WriteItemResult(new Win32Exception(NativeMethods.AdiGetLastError()).Message, ReportWriter.ErrorValue.Failed, ReportWriter.ItemFormat.String);
                 }
             }
-            else if (NativeMethods.AdiGetLastError() == 87)
+            else if (NativeMethods.AdiGetLastError() == (int)Win32ErrorCode.AdiInvalidParameter)
             {
                 this.report.WriteItemResult(Resources.NotAvailable, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
@@ -301,16 +301,16 @@ namespace VALVINOR.Hmi.Report.Library
         /// </summary>
         private void Statistics()
         {
-            var isUsed = false;
+            var headerDone = false;
 
-            for (var i = (byte)0; i < 4; i++)
+            for (var i = (byte)0; i < NativeMethods.MaxItems; i++)
             {
                 if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnCycles, this.moduleNumber, i, out uint cycles))
                 {
-                    if (!isUsed)
+                    if (!headerDone)
                     {
                         this.report.AddNewCategory(Resources.ReportGroupPcModuleCategoryStatistics, null);
-                        isUsed = true;
+                        headerDone = true;
                     }
 
                     // Channel 1 is labelled as backlight and channel 3 as battery. Channels 0 and
@@ -335,12 +335,12 @@ namespace VALVINOR.Hmi.Report.Library
                     if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnHours, this.moduleNumber, i, out float hours))
                     {
                         // This check can never create the category here, because the cycle branch
-                        // above has already set isUsed. It only keeps this block independent of
+                        // above has already set headerDone. It only keeps this block independent of
                         // the one above.
-                        if (!isUsed)
+                        if (!headerDone)
                         {
                             this.report.AddNewCategory(Resources.ReportGroupPcModuleCategoryStatistics, null);
-                            isUsed = true;
+                            headerDone = true;
                         }
 
                         if (i == 1)
@@ -371,17 +371,17 @@ namespace VALVINOR.Hmi.Report.Library
         /// </summary>
         private void Fans()
         {
-            var isUsed = false;
+            var headerDone = false;
             byte i;
 
-            for (i = 0; i < 4; i++)
+            for (i = 0; i < NativeMethods.MaxItems; i++)
             {
                 if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Speed, this.moduleNumber, i, out short speed))
                 {
-                    if (!isUsed)
+                    if (!headerDone)
                     {
                         this.report.AddNewCategoryWithManualSubCats(Resources.ReportGroupPcModuleCategoryFans);
-                        isUsed = true;
+                        headerDone = true;
                     }
 
                     // The zero-based index is shown plus one, so the first fan appears as fan 1.
@@ -456,17 +456,17 @@ namespace VALVINOR.Hmi.Report.Library
         /// </summary>
         private void Temperatures()
         {
-            var isUsed = false;
+            var headerDone = false;
             byte i;
 
-            for (i = 0; i < 4; i++)
+            for (i = 0; i < NativeMethods.MaxItems; i++)
             {
                 if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Temperature, this.moduleNumber, i, out float temp))
                 {
-                    if (!isUsed)
+                    if (!headerDone)
                     {
                         this.report.AddNewCategoryWithManualSubCats(Resources.ReportGroupPcModuleCategoryTemperatures);
-                        isUsed = true;
+                        headerDone = true;
                     }
 
                     this.report.AddNewSubCategory(string.Format(CultureInfo.CurrentCulture, Resources.ReportGroupPcModuleSubcategoryTempX, i + 1));

@@ -332,8 +332,8 @@ namespace VALVINOR.Hmi.Report.Library
                         report.CloseItem();
 
                         // get SMART attribute status
-                        string Note = device.ThresholdAvailable ? null : Resources.ReportGroupStorageThresholdsAdminRightsRequired;
-                        report.OpenNewItem(Resources.ReportGroupStorageItemSmartAttributesName, Note);
+                        string note = device.ThresholdAvailable ? null : Resources.ReportGroupStorageThresholdsAdminRightsRequired;
+                        report.OpenNewItem(Resources.ReportGroupStorageItemSmartAttributesName, note);
                         List<Smart.SmartAttribute> attrValues;
                         try { 
                             // As with the NVMe path, the cast requires GetSmartValues to return a

@@ -49,12 +49,12 @@ namespace VALVINOR.Hmi.Report.Library
       {
         // A zero device type is treated like a failed call, so the whole group is skipped rather
         // than reporting errors.
-        if (!NativeMethods.AdiGetDeviceType(out deviceType) || (deviceType == 0))
+        if (!NativeMethods.AdiGetDeviceType(out deviceType) || (deviceType == DeviceType.Unknown))
         {
           return;
         }
       }
-      catch (System.DllNotFoundException)
+      catch (DllNotFoundException)
       {
         return;
       }
@@ -495,7 +495,7 @@ namespace VALVINOR.Hmi.Report.Library
     public static string SettingsFilePath
     {
       // Resolves to CommonApplicationData\VALVINOR\ADI\BrAdiUpsSettings.xml.
-      get { return Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "VALVINOR\\ADI", "BrAdiUpsSettings.xml"); }
+      get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "VALVINOR\\ADI", "BrAdiUpsSettings.xml"); }
     }
 
     /// <summary>
@@ -526,7 +526,7 @@ namespace VALVINOR.Hmi.Report.Library
     {
       get;
       set;
-    } = 5;
+    } = onBatteryShutdownDelayDefault;
 
     /// <summary>
     /// Gets or sets whether the shutdown delay is given in seconds.
@@ -556,7 +556,7 @@ namespace VALVINOR.Hmi.Report.Library
     {
       get;
       set;
-    } = 180;
+    } = turnOffUpsDelayDefault;
 
     #endregion // Properties
   }

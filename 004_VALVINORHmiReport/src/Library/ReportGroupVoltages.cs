@@ -52,7 +52,7 @@ namespace VALVINOR.Hmi.Report.Library
       {
         // Without a supported device type or the native library, no voltage group is written at
         // all.
-        if (!NativeMethods.AdiGetDeviceType(out deviceType) || (deviceType == 0))
+        if (!NativeMethods.AdiGetDeviceType(out deviceType) || (deviceType == DeviceType.Unknown))
         {
           return;
         }

@@ -55,21 +55,21 @@ namespace VALVINOR.Hmi.Report.Library
       FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location);
       textWriter.WriteLine("Version: " + versionInfo.ProductName + " V" + versionInfo.FileVersion);
 
-      string deviceName = "Not supported";
+      string deviceType = "Not supported";
 
       try
       {
         // "Not supported" remains when the native library is missing; "Unknown" means the library
         // is present but the call failed.
-        if (!VALVINOR.Adi.Interop.NativeMethods.AdiGetHardwareValue(HardwareValue.DeviceType, out deviceName))
+        if (!NativeMethods.AdiGetHardwareValue(HardwareValue.DeviceType, out deviceType))
         {
-          deviceName = "Unknown";
+          deviceType = "Unknown";
         }
       }
-      catch (System.DllNotFoundException)
+      catch (DllNotFoundException)
       { }
 
-      textWriter.WriteLine("Device type: " + deviceName);
+      textWriter.WriteLine("Device type: " + deviceType);
       textWriter.WriteLine("Computer: " + Environment.MachineName);
       textWriter.WriteLine("Date: " + DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
       textWriter.WriteLine("Time: " + DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
@@ -126,8 +126,7 @@ namespace VALVINOR.Hmi.Report.Library
 
       textWriter.WriteLine(categoryName);
       // The underline is as long as the category name, for example 6 dashes under "Status".
-      string line = new string('-', categoryName.Length);
-      textWriter.WriteLine(line);
+      textWriter.WriteLine(new string('-', categoryName.Length));
 
       // A new category resets subcategory spacing so its first subcategory gets no leading blank
       // line.
@@ -183,8 +182,7 @@ namespace VALVINOR.Hmi.Report.Library
       if (category != null)
       {
         textWriter.WriteLine(category);
-        string line = new string('-', category.Length);
-        textWriter.WriteLine(line);
+        textWriter.WriteLine(new string('-', category.Length));
         firstCategoryWritten = true;
       }
 
@@ -299,24 +297,24 @@ namespace VALVINOR.Hmi.Report.Library
         case ItemFormat.Decibel:
           value += " dB";
           break;
-        case VALVINOR.Hmi.Report.Library.ReportWriter.ItemFormat.Unknown:
+        case ItemFormat.Unknown:
           break;
-        case VALVINOR.Hmi.Report.Library.ReportWriter.ItemFormat.String:
+        case ItemFormat.String:
           break;
-        case VALVINOR.Hmi.Report.Library.ReportWriter.ItemFormat.Decimal:
+        case ItemFormat.Decimal:
           break;
-        case VALVINOR.Hmi.Report.Library.ReportWriter.ItemFormat.Binary:
+        case ItemFormat.Binary:
           break;
       }
 
       // Alarm and error markers are appended after the unit and set the flags that CloseReportFile
       // uses for its closing line.
-      if (errorValue == ReportWriter.ErrorValue.SensorAlarm)
+      if (errorValue == ErrorValue.SensorAlarm)
       {
         value += " (Alarm!)";
         alarms = true;
       }
-      else if (errorValue == ReportWriter.ErrorValue.Failed)
+      else if (errorValue == ErrorValue.Failed)
       {
         value += " (Error!)";
         errors = true;

@@ -34,7 +34,7 @@ namespace VALVINOR.Hmi.Report.Library
         /// <summary>Number of the current item.</summary>
         private uint itemNumber;
 
-        private const string manuelSubCats = "MANUALSUBCATS";
+        private const string manualSubCats = "MANUALSUBCATS";
 
         /// <summary>
         /// Initializes a new instance of the <see cref="XmlReportWriter"/> class.
@@ -224,7 +224,7 @@ namespace VALVINOR.Hmi.Report.Library
             }
 
             //SubCategory
-            if (subCategory != null && subCategory != manuelSubCats)
+            if (subCategory != null && subCategory != manualSubCats)
             {
                 this.xmlWriter.WriteStartElement("SubCategory");
                 this.xmlWriter.WriteElementString("SubCategoryName", subCategory);
@@ -246,7 +246,7 @@ namespace VALVINOR.Hmi.Report.Library
         /// </summary>
         public override void AddNewGroupWithManualSubCats(string groupName, string groupDescription, string category = null)
         {
-            AddNewGroup(groupName, groupDescription, category, manuelSubCats);
+            AddNewGroup(groupName, groupDescription, category, manualSubCats);
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace VALVINOR.Hmi.Report.Library
 
             // SubCategory
             // conventional subcats
-            if (subCategoryName != null && subCategoryName != manuelSubCats)
+            if (subCategoryName != null && subCategoryName != manualSubCats)
             {
                 this.xmlWriter.WriteStartElement("SubCategory");
                 this.xmlWriter.WriteElementString("SubCategoryName", subCategoryName);
@@ -296,7 +296,7 @@ namespace VALVINOR.Hmi.Report.Library
         /// </summary>
         public override void AddNewCategoryWithManualSubCats(string categoryName)
         {
-            AddNewCategory(categoryName, manuelSubCats);
+            AddNewCategory(categoryName, manualSubCats);
         }
 
         /// <summary>
