@@ -109,11 +109,11 @@ namespace VALVINOR.Hmi.Report.Library
         private void CreateDiagPackage(CancellationToken ct)
         {
             string tmpDir = String.Empty;
-            string tmpHtmlFile;
+            string tmpReportFile;
 
             try
             {
-                tmpHtmlFile = fileName;
+                tmpReportFile = fileName;
                 tmpDir = Path.Combine(Path.GetTempPath(), "HmiReport");
 
                 // Clears leftovers from an earlier run so they do not end up in the archive.
@@ -126,10 +126,10 @@ namespace VALVINOR.Hmi.Report.Library
                 // so the total is only known after it starts and progress jumps back when it does.
                 reportGenerationSteps = 12;
 
-                tmpHtmlFile = Path.Combine(tmpDir, "HMI Report.txt");
+                tmpReportFile = Path.Combine(tmpDir, "HMI Report.txt");
                 // Cancellation is only checked inside this call; once it returns, the uploads,
                 // tool runs and zipping below always run to the end.
-                CreateReportFile(tmpHtmlFile, ct);
+                CreateReportFile(tmpReportFile, ct);
 
                 CurrentReportGroup = Properties.Resources.ReportGeneratorStepLogFiles;
                 NativeMethods.AdiUploadFile(Path.Combine(tmpDir, "System.bin"), DeviceDataType.System, null, IntPtr.Zero);
@@ -273,7 +273,7 @@ namespace VALVINOR.Hmi.Report.Library
                     new ReportGroupDvi(reportWriter),
                 };
 
-                // 16 covers the panel loop below, one step per application number, and 80 covers
+                // 16 covers the panel loop below, one step per panel number, and 80 covers
                 // the module groups; with the 11 groups above, a run on its own has 107 steps. If
                 // the enums gain values, the step count can pass the total and Progress can go
                 // over 100.
@@ -296,13 +296,13 @@ namespace VALVINOR.Hmi.Report.Library
                     ct.ThrowIfCancellationRequested();
                 }
 
-                // Application numbers 0 to 15; every panel module of every number is queried
+                // Panel numbers 0 to 15; every panel module of every number is queried
                 // whether or not it exists.
-                for (byte appNumber = 0; appNumber < 16; appNumber++)
+                for (byte panelNumber = 0; panelNumber < NativeMethods.MaxPanels; panelNumber++)
                 {
                     foreach (PanelModuleNumber module in Enum.GetValues(typeof(PanelModuleNumber)))
                     {
-                        var rgm = new ReportGroupPanelModule(reportWriter, appNumber, module);
+                        var rgm = new ReportGroupPanelModule(reportWriter, panelNumber, module);
                         CurrentReportGroup = rgm.Name;
                         rgm.Create();
                         SetProgress(++reportGenerationStep, reportGenerationSteps);

@@ -82,12 +82,12 @@ namespace VALVINOR.Hmi.Report.Lib
                 result.Append("Offset 00 01 02 03 04 05 06 07 08 09 0A 0B 0C 0D 0E 0F 0123456789ABCDEF");
             else
                 result.Append("Offset 00 01 02 03 04 05 06 07 08 09 0A 0B 0C 0D 0E 0F");
-            int i2;
-            for (i2 = 0; i2 < length; i2++)
+            int j;
+            for (j = 0; j < length; j++)
             {
                 // A line is flushed only when the next one starts, so the last line is appended
                 // after the loop.
-                if (i2 % 16 == 0)
+                if (j % 16 == 0)
                 {
                     if (line.Length > 0)
                     {
@@ -99,7 +99,7 @@ namespace VALVINOR.Hmi.Report.Lib
                     }
 
                     line.Clear();
-                    line.AppendFormat("{0:X6}", i2);
+                    line.AppendFormat("{0:X6}", j);
 
                     if (showPrintable)
                     {
@@ -108,19 +108,19 @@ namespace VALVINOR.Hmi.Report.Lib
                     }
                 }
 
-                line.AppendFormat(" {0:X2}", rawData[i2]);
+                line.AppendFormat(" {0:X2}", rawData[j]);
                 // Control, whitespace and bytes of 0x80 and above show as a dot so the text column
                 // stays one character per byte.
-                printable.Append((Char.IsControl((char)rawData[i2]) || Char.IsWhiteSpace((char)rawData[i2]) || rawData[i2] >= 0x80
+                printable.Append(Char.IsControl((char)rawData[j]) || Char.IsWhiteSpace((char)rawData[j]) || rawData[j] >= 0x80
                     ? '.'
-                    : (char)rawData[i2]));
+                    : (char)rawData[j]);
             }
 
             if (showPrintable)
             {
-                // Pads a short last line so its text column lines up; i2 is past its limit after
+                // Pads a short last line so its text column lines up; j is past its limit after
                 // this and is not used again.
-                while ((i2++ % 16 != 0))
+                while (j++ % 16 != 0)
                 {
                     line.Append("   ");
                 }

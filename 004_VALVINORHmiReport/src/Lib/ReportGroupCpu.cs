@@ -42,30 +42,30 @@ namespace VALVINOR.Hmi.Report.Lib
 
             // Only the first processor object is reported; the break below ends the loop after one
             // pass. With no result the section has no processor items.
-            foreach (ManagementObject moReturn in processors)
-            using (moReturn)
+            foreach (ManagementObject processor in processors)
+            using (processor)
             {
                 report.OpenNewItem(ReportResources.ReportGroupCpuItemCpuNameName, null);
                 // The indexer result is converted with ToString without a null check, so a
                 // property missing on this object throws here.
-                report.WriteItemResult(moReturn["Name"].ToString(), ReportWriter.ErrorValue.No,
+                report.WriteItemResult(processor["Name"].ToString(), ReportWriter.ErrorValue.No,
                 ReportWriter.ItemFormat.String);
                 report.CloseItem();
                 report.OpenNewItem(ReportResources.ReportGroupCpuItemCpuIdName, null);
-                report.WriteItemResult(moReturn["Caption"].ToString(), ReportWriter.ErrorValue.No,
+                report.WriteItemResult(processor["Caption"].ToString(), ReportWriter.ErrorValue.No,
                 ReportWriter.ItemFormat.String);
                 report.CloseItem();
                 report.OpenNewItem(ReportResources.ReportGroupCpuItemVendorName, null);
-                report.WriteItemResult(moReturn["Manufacturer"].ToString(), ReportWriter.ErrorValue.No,
+                report.WriteItemResult(processor["Manufacturer"].ToString(), ReportWriter.ErrorValue.No,
                 ReportWriter.ItemFormat.String);
                 report.CloseItem();
                 report.OpenNewItem(ReportResources.ReportGroupCpuItemSpeedName, null);
                 // MaxClockSpeed is reported in megahertz.
-                report.WriteItemResult(moReturn["MaxClockSpeed"].ToString(), ReportWriter.ErrorValue.No,
+                report.WriteItemResult(processor["MaxClockSpeed"].ToString(), ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.Mhz);
                 report.CloseItem();
                 report.OpenNewItem(ReportResources.ReportGroupCpuItemCoresName, null);
-                report.WriteItemResult(moReturn["NumberOfCores"].ToString(), ReportWriter.ErrorValue.No,
+                report.WriteItemResult(processor["NumberOfCores"].ToString(), ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.Decimal);
                 report.CloseItem();
                 break;

@@ -80,10 +80,10 @@ namespace VALVINOR.Hmi.Report.Lib
                         ReportWriter.ItemFormat.ValidInvalid);
                     report.CloseItem();
 
-                    string varVals;
+                    string keyCfgValue;
                     report.OpenNewItem(ReportResources.ReportGroupGeneralItemKeyCfgVersionName, null);
-                    if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.Version, out varVals))
-                        report.WriteItemResult(varVals, ReportWriter.ErrorValue.No,
+                    if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.Version, out keyCfgValue))
+                        report.WriteItemResult(keyCfgValue, ReportWriter.ErrorValue.No,
                           ReportWriter.ItemFormat.String);
                     else
                         report.WriteItemResult(new Win32Exception(Marshal.GetLastWin32Error()).Message,
@@ -92,8 +92,8 @@ namespace VALVINOR.Hmi.Report.Lib
                     report.CloseItem();
 
                     report.OpenNewItem(ReportResources.ReportGroupGeneralItemKeyCfgBuildDateName, null);
-                    if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.BuildDate, out varVals))
-                        report.WriteItemResult(varVals, ReportWriter.ErrorValue.No,
+                    if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.BuildDate, out keyCfgValue))
+                        report.WriteItemResult(keyCfgValue, ReportWriter.ErrorValue.No,
                           ReportWriter.ItemFormat.String);
                     else
                         report.WriteItemResult(new Win32Exception(Marshal.GetLastWin32Error()).Message,
@@ -102,8 +102,8 @@ namespace VALVINOR.Hmi.Report.Lib
                     report.CloseItem();
 
                     report.OpenNewItem(ReportResources.ReportGroupGeneralItemKeyCfgUserInfoName, null);
-                    if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.UserInfo, out varVals))
-                        report.WriteItemResult(string.IsNullOrEmpty(varVals) ? ReportResources.NotAvailable : varVals, ReportWriter.ErrorValue.No,
+                    if (NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.UserInfo, out keyCfgValue))
+                        report.WriteItemResult(string.IsNullOrEmpty(keyCfgValue) ? ReportResources.NotAvailable : keyCfgValue, ReportWriter.ErrorValue.No,
                           ReportWriter.ItemFormat.String);
                     else
                         report.WriteItemResult(new Win32Exception(Marshal.GetLastWin32Error()).Message,
@@ -186,12 +186,12 @@ namespace VALVINOR.Hmi.Report.Lib
             report.AddNewCategory(ReportResources.ReportGroupGeneralCategorySystemData, null);
 
             report.OpenNewItem(ReportResources.ReportGroupGeneralItemSystemDataName, null);
-            string tmpFile = Path.GetTempFileName();;
+            string tmpFile = Path.GetTempFileName();
             // The temporary file from GetTempFileName is deleted after the upload, whether it
             // succeeded or not.
             if (NativeMethods.AdiUploadFile(tmpFile, DeviceDataType.SDB, null, IntPtr.Zero))
             {
-                report.WriteItemResult((new System.IO.FileInfo(tmpFile)).Length.ToString(), ReportWriter.ErrorValue.No,
+                report.WriteItemResult(new FileInfo(tmpFile).Length.ToString(), ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.Bytes);
             }
             else
@@ -201,10 +201,10 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
 
             report.OpenNewItem(ReportResources.ReportGroupGeneralItemSystemData2Name, null);
-            tmpFile = Path.GetTempFileName();;
+            tmpFile = Path.GetTempFileName();
             if (NativeMethods.AdiUploadFile(tmpFile, DeviceDataType.BootSettings, null, IntPtr.Zero))
             {
-                report.WriteItemResult((new System.IO.FileInfo(tmpFile)).Length.ToString(), ReportWriter.ErrorValue.No,
+                report.WriteItemResult(new FileInfo(tmpFile).Length.ToString(), ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.Bytes);
             }
             else
@@ -214,10 +214,10 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
 
             report.OpenNewItem(ReportResources.ReportGroupGeneralItemSystemData3Name, null);
-            tmpFile = Path.GetTempFileName();;
+            tmpFile = Path.GetTempFileName();
             if (NativeMethods.AdiUploadFile(tmpFile, DeviceDataType.GerminalSettings, null, IntPtr.Zero))
             {
-                report.WriteItemResult((new System.IO.FileInfo(tmpFile)).Length.ToString(), ReportWriter.ErrorValue.No,
+                report.WriteItemResult(new FileInfo(tmpFile).Length.ToString(), ReportWriter.ErrorValue.No,
                   ReportWriter.ItemFormat.Bytes);
             }
             else

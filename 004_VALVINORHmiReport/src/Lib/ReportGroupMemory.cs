@@ -33,13 +33,13 @@ namespace VALVINOR.Hmi.Report.Lib
 
             // Only the first operating system object is used; the break at the end stops after one
             // pass.
-            foreach (ManagementObject moReturn in operatingSystems)
+            foreach (ManagementObject operatingSystem in operatingSystems)
             {
                 // memory values must be divided by 1024 --> result in Mb
 
                 report.OpenNewItem(ReportResources.ReportGroupMemoryItemPhysicalMemTotalName, null);
 
-                ulong totalMemory = Convert.ToUInt64(moReturn["TotalVisibleMemorySize"]);
+                ulong totalMemory = Convert.ToUInt64(operatingSystem["TotalVisibleMemorySize"]);
                 // Values above one gigabyte are shown in gigabytes with two decimals, others in
                 // megabytes, e.g. 8388608 KB gives "8.00" GB and 524288 KB gives "512" MB.
                 if (totalMemory > memorySize1gb)
@@ -51,7 +51,7 @@ namespace VALVINOR.Hmi.Report.Lib
                 report.CloseItem();
 
                 report.OpenNewItem(ReportResources.ReportGroupMemoryItemPhysicalMemFreeName, null);
-                ulong freeMemory = Convert.ToUInt64(moReturn["FreePhysicalMemory"]);
+                ulong freeMemory = Convert.ToUInt64(operatingSystem["FreePhysicalMemory"]);
                 if (freeMemory > memorySize1gb)
                     report.WriteItemResult(string.Format("{0:F2}", (float)freeMemory / memorySize1gb),
                         ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
@@ -64,7 +64,7 @@ namespace VALVINOR.Hmi.Report.Lib
                 // 2000000 give 75. A total of zero gives a non-numeric result rather than an
                 // exception, because the division is in double.
                 report.WriteItemResult(string.Format("{0}",
-                    Math.Round((((double)(totalMemory - freeMemory)) / ((double)totalMemory)) * 100d)),
+                    Math.Round((double)(totalMemory - freeMemory) / totalMemory * 100d)),
                     ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Percent);
                 report.CloseItem();
 
@@ -72,7 +72,7 @@ namespace VALVINOR.Hmi.Report.Lib
                 report.OpenNewItem(ReportResources.ReportGroupMemoryItemPageFileEnabledName, null);
                 // totalMemory is reused for the page file size; zero means no page file and skips
                 // the size and load items.
-                totalMemory = Convert.ToUInt64(moReturn["SizeStoredInPagingFiles"]);
+                totalMemory = Convert.ToUInt64(operatingSystem["SizeStoredInPagingFiles"]);
                 if (totalMemory > 0)
                     report.WriteItemResult(ReportResources.Enabled, ReportWriter.ErrorValue.No,
                         ReportWriter.ItemFormat.EnableDisable);
@@ -93,7 +93,7 @@ namespace VALVINOR.Hmi.Report.Lib
                     report.CloseItem();
 
                     report.OpenNewItem(ReportResources.ReportGroupMemoryItemPageFileFreeName, null);
-                    freeMemory = Convert.ToUInt64(moReturn["FreeSpaceInPagingFiles"]);
+                    freeMemory = Convert.ToUInt64(operatingSystem["FreeSpaceInPagingFiles"]);
                     if (freeMemory > memorySize1gb)
                         report.WriteItemResult(string.Format("{0:F2}", (float)freeMemory / memorySize1gb),
                             ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
@@ -106,7 +106,7 @@ namespace VALVINOR.Hmi.Report.Lib
                     // never divides by zero.
                     report.OpenNewItem(ReportResources.ReportGroupMemoryItemPageFileLoadName, null);
                     report.WriteItemResult(string.Format("{0}",
-                        Math.Round((((double)(totalMemory - freeMemory)) / ((double)totalMemory)) * 100d)),
+                        Math.Round((double)(totalMemory - freeMemory) / totalMemory * 100d)),
                         ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Percent);
                     report.CloseItem();
                 }
@@ -115,7 +115,7 @@ namespace VALVINOR.Hmi.Report.Lib
                 report.OpenNewItem(ReportResources.ReportGroupMemoryItemVirtualMemTotalName, null);
                 // totalMemory and freeMemory are reused again for virtual memory, so each pair
                 // must be read before its load is computed.
-                totalMemory = Convert.ToUInt64(moReturn["TotalVirtualMemorySize"]);
+                totalMemory = Convert.ToUInt64(operatingSystem["TotalVirtualMemorySize"]);
                 if (totalMemory > memorySize1gb)
                     report.WriteItemResult(string.Format("{0:F2}", (float)totalMemory / memorySize1gb),
                         ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
@@ -125,7 +125,7 @@ namespace VALVINOR.Hmi.Report.Lib
                 report.CloseItem();
 
                 report.OpenNewItem(ReportResources.ReportGroupMemoryItemVirtualMemFreeName, null);
-                freeMemory = Convert.ToUInt64(moReturn["FreeVirtualMemory"]);
+                freeMemory = Convert.ToUInt64(operatingSystem["FreeVirtualMemory"]);
                 if (freeMemory > memorySize1gb)
                     report.WriteItemResult(string.Format("{0:F2}", (float)freeMemory / memorySize1gb),
                         ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
@@ -136,7 +136,7 @@ namespace VALVINOR.Hmi.Report.Lib
 
                 report.OpenNewItem(ReportResources.ReportGroupMemoryItemVirtualMemLoadName, null);
                 report.WriteItemResult(string.Format("{0}",
-                    Math.Round((((double)(totalMemory - freeMemory)) / ((double)totalMemory)) * 100d)),
+                    Math.Round((double)(totalMemory - freeMemory) / totalMemory * 100d)),
                   ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Percent);
                 report.CloseItem();
                 break;

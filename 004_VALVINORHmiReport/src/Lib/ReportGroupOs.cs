@@ -101,10 +101,10 @@ namespace VALVINOR.Hmi.Report.Lib
                 }
 
                 report.OpenNewItem(Resources.ReportGroupOsItemOsProductIdName);
-                string productIdValue = (string)regInfoKey.GetValue("ProductId");
-                if (productIdValue != null)
+                string activeValue = (string)regInfoKey.GetValue("ProductId");
+                if (activeValue != null)
                 {
-                    report.WriteItemResult(productIdValue);
+                    report.WriteItemResult(activeValue);
                 }
                 else
                 {
@@ -130,10 +130,10 @@ namespace VALVINOR.Hmi.Report.Lib
                 }
 
                 report.OpenNewItem(Resources.ReportGroupOsItemOsOrganizationName);
-                productIdValue = (string)regInfoKey.GetValue("RegisteredOrganization");
-                if (productIdValue != null)
+                activeValue = (string)regInfoKey.GetValue("RegisteredOrganization");
+                if (activeValue != null)
                 {
-                    report.WriteItemResult(productIdValue);
+                    report.WriteItemResult(activeValue);
                 }
                 else
                 {
@@ -142,10 +142,10 @@ namespace VALVINOR.Hmi.Report.Lib
                 report.CloseItem();
 
                 report.OpenNewItem(Resources.ReportGroupOsItemOsOwnerName);
-                productIdValue = (string)regInfoKey.GetValue("RegisteredOwner");
-                if (productIdValue != null)
+                activeValue = (string)regInfoKey.GetValue("RegisteredOwner");
+                if (activeValue != null)
                 {
-                    report.WriteItemResult(productIdValue);
+                    report.WriteItemResult(activeValue);
                 }
                 else
                 {

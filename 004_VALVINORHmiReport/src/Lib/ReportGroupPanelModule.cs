@@ -117,8 +117,8 @@ namespace VALVINOR.Hmi.Report.Lib {
 				report.CloseGroup();
 			}
 			else {
-				string linkType;
-				if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.FirmwareID, panelNumber, moduleNumber, 0, out linkType)) {
+				string fwId;
+				if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.FirmwareID, panelNumber, moduleNumber, 0, out fwId)) {
 					//╔══════════════════════
 					//║ Sub-Panel (number)
 					//╚══════════════════════
@@ -223,10 +223,10 @@ namespace VALVINOR.Hmi.Report.Lib {
 			}
 			report.CloseItem();
 			report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemPanelLockTimeName);
-			int time;
-			if (NativeMethods.AdiGetPanelLockTime(out time))
+			int panelLockTime;
+			if (NativeMethods.AdiGetPanelLockTime(out panelLockTime))
 			{
-				report.WriteItemResult(time.ToString(), ReportWriter.ErrorValue.No,
+				report.WriteItemResult(panelLockTime.ToString(), ReportWriter.ErrorValue.No,
 					ReportWriter.ItemFormat.Milliseconds);
 			}
 			else
@@ -280,12 +280,12 @@ namespace VALVINOR.Hmi.Report.Lib {
 					report.WriteItemResult(new Win32Exception(Marshal.GetLastWin32Error()).Message, ReportWriter.ErrorValue.Failed, ReportWriter.ItemFormat.String);
 				}
 				report.CloseItem();
-				int cnt;
+				int fpgaUpdateCount;
 				// The update counter item is omitted entirely when the counter cannot be read,
 				// rather than being shown as failed.
-				if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.UpdateCounter, panelNumber, moduleNumber, 0, out cnt)) {
+				if (NativeMethods.AdiGetPanelModuleFirmwareValue(ModuleFirmwareValue.UpdateCounter, panelNumber, moduleNumber, 0, out fpgaUpdateCount)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupItemFpgaUpdateCntName);
-					report.WriteItemResult(cnt.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
+					report.WriteItemResult(fpgaUpdateCount.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
 					report.CloseItem();
 				}
 			}
@@ -361,9 +361,9 @@ namespace VALVINOR.Hmi.Report.Lib {
 
 
 			report.OpenNewItem(Properties.Resources.ReportGroupItemCompIdName, Properties.Resources.ReportGroupItemCompIdDesc);
-			ushort comId;
-			if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.CompID, panelNumber, moduleNumber, 0, out comId)) {
-				report.WriteItemResult(comId.ToString("X4"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
+			ushort compId;
+			if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.CompID, panelNumber, moduleNumber, 0, out compId)) {
+				report.WriteItemResult(compId.ToString("X4"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
 			}
 			else {
 				report.WriteItemResult(new Win32Exception(Marshal.GetLastWin32Error()).Message, ReportWriter.ErrorValue.Failed, ReportWriter.ItemFormat.String);
@@ -381,8 +381,8 @@ namespace VALVINOR.Hmi.Report.Lib {
 			report.CloseItem();
 
 			report.OpenNewItem(Properties.Resources.ReportGroupItemParCompIdName, Properties.Resources.ReportGroupItemParCompIdDesc);
-			if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ParentCompID, panelNumber, moduleNumber, 0, out comId)) {
-				report.WriteItemResult(comId.ToString("X4"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
+			if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ParentCompID, panelNumber, moduleNumber, 0, out compId)) {
+				report.WriteItemResult(compId.ToString("X4"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
 			}
 			else {
 				report.WriteItemResult(new Win32Exception(Marshal.GetLastWin32Error()).Message, ReportWriter.ErrorValue.Failed, ReportWriter.ItemFormat.String);
@@ -392,8 +392,8 @@ namespace VALVINOR.Hmi.Report.Lib {
 			report.OpenNewItem(Properties.Resources.ReportGroupItemRawDataName, Properties.Resources.ReportGroupItemRawDataDesc);
 			// The config size is read first so the buffer matches what the module holds; a size of
 			// 0 gives an empty buffer.
-			if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ConfigSize, panelNumber, moduleNumber, 0, out comId)) {
-				byte[] rawData = new byte[comId];
+			if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ConfigSize, panelNumber, moduleNumber, 0, out compId)) {
+				byte[] rawData = new byte[compId];
 				if (NativeMethods.AdiGetPanelModuleFactoryValue(ModuleFactoryValue.ConfigData, panelNumber, moduleNumber, 0, rawData)) {
 					report.WriteItemResult(ConvertToHex(rawData, true), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.RawData);
 				}
@@ -520,7 +520,7 @@ namespace VALVINOR.Hmi.Report.Lib {
 						report.OpenNewItem(Properties.Resources.ReportGroupItemTempMaxName, Properties.Resources.ReportGroupItemTempMaxDesc);
 						// The logged extreme is stored in quarter degrees, so dividing by 4 gives
 						// degrees Celsius; a raw value of 98 is reported as 24.50.
-						report.WriteItemResult(string.Format("{0:F2}", ((float)tempLog.max.Temp) / 4.0f), ReportWriter.ErrorValue.No,
+						report.WriteItemResult(string.Format("{0:F2}", tempLog.max.Temp / 4.0f), ReportWriter.ErrorValue.No,
 							ReportWriter.ItemFormat.DegreeCentigrade);
 						report.CloseItem();
 
@@ -528,32 +528,32 @@ namespace VALVINOR.Hmi.Report.Lib {
 							Properties.Resources.ReportGroupItemTempMaxLogDesc);
 						// Log times count quarter hours: a value of 10 gives 10 / 4 = 2 hours and
 						// (10 % 4) * 15 = 30 minutes, shown as "2h 30min".
-						report.WriteItemResult(string.Format("{0}h {1}min", tempLog.max.logHours / 4, ((tempLog.max.logHours) % 4) * 15));
+						report.WriteItemResult(string.Format("{0}h {1}min", tempLog.max.logHours / 4, (tempLog.max.logHours % 4) * 15));
 						report.CloseItem();
 
 						report.OpenNewItem(Properties.Resources.ReportGroupItemTempMaxAlarmName,
 							Properties.Resources.ReportGroupItemTempMaxAlarmDesc);
 						// Any nonzero time spent above the alarm limit marks this item as an
 						// error, even a single quarter hour.
-						report.WriteItemResult(string.Format("{0}h {1}min", tempLog.max.alarmHours / 4, ((tempLog.max.alarmHours) % 4) * 15),
+						report.WriteItemResult(string.Format("{0}h {1}min", tempLog.max.alarmHours / 4, (tempLog.max.alarmHours % 4) * 15),
 							tempLog.max.alarmHours > 0 ? ReportWriter.ErrorValue.Yes : ReportWriter.ErrorValue.No);
 						report.CloseItem();
 
 						report.OpenNewItem(Properties.Resources.ReportGroupItemTempMinName, Properties.Resources.ReportGroupItemTempMinDesc);
-						report.WriteItemResult(string.Format("{0:F2}", ((float)tempLog.min.Temp) / 4.0f), ReportWriter.ErrorValue.No,
+						report.WriteItemResult(string.Format("{0:F2}", tempLog.min.Temp / 4.0f), ReportWriter.ErrorValue.No,
 							ReportWriter.ItemFormat.DegreeCentigrade);
 						report.CloseItem();
 
 						report.OpenNewItem(Properties.Resources.ReportGroupItemTempMinLogName,
 							Properties.Resources.ReportGroupItemTempMinLogDesc);
-						report.WriteItemResult(string.Format("{0}h {1}min", tempLog.min.logHours / 4, ((tempLog.min.logHours) % 4) * 15));
+						report.WriteItemResult(string.Format("{0}h {1}min", tempLog.min.logHours / 4, (tempLog.min.logHours % 4) * 15));
 						report.CloseItem();
 
 						report.OpenNewItem(Properties.Resources.ReportGroupItemTempMinAlarmName,
 							Properties.Resources.ReportGroupItemTempMinAlarmDesc);
 						// Same quarter-hour encoding as the maximum log; any nonzero time spent
 						// below the alarm limit is flagged as an error.
-						report.WriteItemResult(string.Format("{0}h {1}min", tempLog.min.alarmHours / 4, ((tempLog.min.alarmHours) % 4) * 15),
+						report.WriteItemResult(string.Format("{0}h {1}min", tempLog.min.alarmHours / 4, (tempLog.min.alarmHours % 4) * 15),
 							tempLog.min.alarmHours > 0 ? ReportWriter.ErrorValue.Yes : ReportWriter.ErrorValue.No);
 						report.CloseItem();
 					}
@@ -586,31 +586,31 @@ namespace VALVINOR.Hmi.Report.Lib {
 		private void UsbEnableStates()
 		{
 			// show usb button states only, if at least one key is available
-			bool dummy;
-			if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB0, out dummy)) {
+			bool value;
+			if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB0, out value)) {
 				//─ USB Enable States ─
 				report.AddNewCategory(Properties.Resources.ReportGroupPanelModuleCategoryUsbEnableStates);
 				report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemUsb0StateName);
-				report.WriteItemResult(dummy ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
+				report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
 				report.CloseItem();
-				if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB1, out dummy)) {
+				if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB1, out value)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemUsb1StateName);
-					report.WriteItemResult(dummy ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
+					report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB2, out dummy)) {
+				if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB2, out value)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemUsb2StateName);
-					report.WriteItemResult(dummy ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
+					report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB3, out dummy)) {
+				if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB3, out value)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemUsb3StateName);
-					report.WriteItemResult(dummy ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
+					report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB4, out dummy)) {
+				if (NativeMethods.AdiGetHardwareValue(HardwareValue.BUSB4, out value)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemUsb4StateName);
-					report.WriteItemResult(dummy ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
+					report.WriteItemResult(value ? Properties.Resources.Enabled : Properties.Resources.Disabled, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.EnableDisable);
 					report.CloseItem();
 				}
 			}
@@ -765,15 +765,15 @@ namespace VALVINOR.Hmi.Report.Lib {
 			}
 			report.CloseItem();
 			if (ledCount > 0) {
-				bool multiColLeds;
+				bool multiLedMatrixSupported;
 				// When this flag cannot be read, only the first LED matrix is shown.
-				if (!NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.SupportMultiLedMatrix, out multiColLeds)) {
-					multiColLeds = false;
+				if (!NativeMethods.AdiGetKeyCfgValue(KeyCfgValue.SupportMultiLedMatrix, out multiLedMatrixSupported)) {
+					multiLedMatrixSupported = false;
 				}
 				for (byte ledMatrixIndex = 0; ledMatrixIndex < 4; ledMatrixIndex++) {
 					// Up to four LED matrices are shown when multiple LED matrices are supported;
 					// otherwise only the first matrix is shown.
-					if (ledMatrixIndex > 0 && !multiColLeds) {
+					if (ledMatrixIndex > 0 && !multiLedMatrixSupported) {
 						break;
 					}
 					report.OpenNewItem(string.Format(Properties.Resources.ReportGroupPanelModuleItemLedMatrixName, ledMatrixIndex + 1),
@@ -839,8 +839,8 @@ namespace VALVINOR.Hmi.Report.Lib {
 				}
 			}
 
-			string hdbFW;
-			if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.HDBaseTTransmitterFW, out hdbFW)) {
+			string firmware;
+			if (NativeMethods.AdiGetFirmwareValue(FirmwareValue.HDBaseTTransmitterFW, out firmware)) {
 				// The category is opened here if the receiver block did not open it; otherwise the
 				// transmitter gets a sub-category under the receiver's category.
 				if (!categoryOpen) {
@@ -853,48 +853,48 @@ namespace VALVINOR.Hmi.Report.Lib {
 					report.AddNewSubCategory(Properties.Resources.ReportGroupPanelModuleSubcategorySdl4Transmitter);
 				}
 				report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtFwName);
-				report.WriteItemResult(hdbFW);
+				report.WriteItemResult(firmware);
 				report.CloseItem();
 
-				float hdbVal;
-				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTdBMSEA, out hdbVal)) {
+				float hdbtVal;
+				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTdBMSEA, out hdbtVal)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtMseaName);
-					report.WriteItemResult(hdbVal.ToString("F2"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
+					report.WriteItemResult(hdbtVal.ToString("F2"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTdBMSEB, out hdbVal)) {
+				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTdBMSEB, out hdbtVal)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtMsebName);
-					report.WriteItemResult(hdbVal.ToString("F2"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
+					report.WriteItemResult(hdbtVal.ToString("F2"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTdBMSEC, out hdbVal)) {
+				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTdBMSEC, out hdbtVal)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtMsecName);
-					report.WriteItemResult(hdbVal.ToString("F2"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
+					report.WriteItemResult(hdbtVal.ToString("F2"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTdBMSED, out hdbVal)) {
+				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTdBMSED, out hdbtVal)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtMsedName);
-					report.WriteItemResult(hdbVal.ToString("F2"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
+					report.WriteItemResult(hdbtVal.ToString("F2"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decibel);
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTMaxEA, out hdbVal)) {
+				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTMaxEA, out hdbtVal)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtMaxeaName);
-					report.WriteItemResult(hdbVal.ToString("F2"));
+					report.WriteItemResult(hdbtVal.ToString("F2"));
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTMaxEB, out hdbVal)) {
+				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTMaxEB, out hdbtVal)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtMaxebName);
-					report.WriteItemResult(hdbVal.ToString("F2"));
+					report.WriteItemResult(hdbtVal.ToString("F2"));
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTMaxEC, out hdbVal)) {
+				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTMaxEC, out hdbtVal)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtMaxecName);
-					report.WriteItemResult(hdbVal.ToString("F2"));
+					report.WriteItemResult(hdbtVal.ToString("F2"));
 					report.CloseItem();
 				}
-				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTMaxED, out hdbVal)) {
+				if (NativeMethods.AdiGetStatisticsValue(StatisticsValue.HDBaseTMaxED, out hdbtVal)) {
 					report.OpenNewItem(Properties.Resources.ReportGroupPanelModuleItemHdbtMaxedName);
-					report.WriteItemResult(hdbVal.ToString("F2"));
+					report.WriteItemResult(hdbtVal.ToString("F2"));
 					report.CloseItem();
 				}
 			}

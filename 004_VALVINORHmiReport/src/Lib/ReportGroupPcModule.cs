@@ -36,7 +36,7 @@ namespace VALVINOR.Hmi.Report.Lib
                 // Stops when the device type cannot be read or is BcX50, and also when the native
                 // library is absent (DllNotFoundException). In these cases no group is written at
                 // all.
-                if (!NativeMethods.AdiGetDeviceType(out var t) || t == DeviceType.BcX50) return;
+                if (!NativeMethods.AdiGetDeviceType(out var deviceType) || deviceType == DeviceType.BcX50) return;
             }
             catch (DllNotFoundException)
             {
@@ -86,20 +86,20 @@ namespace VALVINOR.Hmi.Report.Lib
         private void FirmwareInfo()
         {
             //Prepare category
-            if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaId, moduleNumber, 0, out string temp))
+            if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaId, moduleNumber, 0, out string fpgaId))
             {
                 report.AddNewCategory(Resources.ReportGroupPcModuleCategoryFpga);
 
                 //Get FPGA Id
                 report.OpenNewItem(Resources.ReportGroupItemFpgaIdName);
-                report.WriteItemResult(temp, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                report.WriteItemResult(fpgaId, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 report.CloseItem();
 
                 //Get FPGA Version
                 report.OpenNewItem(Resources.ReportGroupItemFpgaVersionName);
-                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaVersion, moduleNumber, 0, out temp))
+                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaVersion, moduleNumber, 0, out string fpgaVersion))
                 {
-                    report.WriteItemResult(temp, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                    report.WriteItemResult(fpgaVersion, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 }
                 else
                 {
@@ -111,10 +111,10 @@ namespace VALVINOR.Hmi.Report.Lib
 
                 //Get High/Low Boot Area
                 report.OpenNewItem(Resources.ReportGroupItemFpgaBootInfoName);
-                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaBootInfo, moduleNumber, 0, out int temp2))
+                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaBootInfo, moduleNumber, 0, out int bootInfo))
                 {
                     // Boot info 1 means the high area. Any other value is shown as the low area.
-                    report.WriteItemResult(temp2 == 1 ? Resources.ReportGroupItemFpgaBootHighArea : Resources.ReportGroupItemFpgaBootLowArea, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                    report.WriteItemResult(bootInfo == 1 ? Resources.ReportGroupItemFpgaBootHighArea : Resources.ReportGroupItemFpgaBootLowArea, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 }
                 else
                 {
@@ -124,11 +124,11 @@ namespace VALVINOR.Hmi.Report.Lib
 
                 //Get CRC State
                 report.OpenNewItem(Resources.ReportGroupItemFpgaCrcStateName);
-                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaCrcError, moduleNumber, 0, out bool temp3))
+                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaCrcError, moduleNumber, 0, out bool crcError))
                 {
                     // A CRC error is flagged as a warning, not as a failure. Failure is reserved
                     // for read errors.
-                    report.WriteItemResult(temp3 ? Resources.ReportGroupItemFpgaCrcError : Resources.ReportGroupItemFpgaCrcOk, temp3 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                    report.WriteItemResult(crcError ? Resources.ReportGroupItemFpgaCrcError : Resources.ReportGroupItemFpgaCrcOk, crcError ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 }
                 else
                 {
@@ -138,9 +138,9 @@ namespace VALVINOR.Hmi.Report.Lib
 
                 //Get Fpga Update Cnt
                 report.OpenNewItem(Resources.ReportGroupItemFpgaUpdateCntName);
-                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaUpdateCnt, moduleNumber, 0, out int temp4))
+                if (NativeMethods.AdiGetModuleFirmwareValue(ModuleFirmwareValue.FpgaUpdateCnt, moduleNumber, 0, out int updateCount))
                 {
-                    report.WriteItemResult(temp4.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
+                    report.WriteItemResult(updateCount.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
                 }
                 else
                 {
@@ -153,9 +153,9 @@ namespace VALVINOR.Hmi.Report.Lib
         {
             //Get Version
             report.OpenNewItem(Resources.ReportGroupItemVersionName);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.Version, moduleNumber, 0, out string temp))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.Version, moduleNumber, 0, out string dataVersion))
             {
-                report.WriteItemResult(temp, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                report.WriteItemResult(dataVersion, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
             else if (Marshal.GetLastWin32Error() == 87 || Marshal.GetLastWin32Error() == 50 || Marshal.GetLastWin32Error() == 23)
             {
@@ -168,9 +168,9 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Model Nr
             report.OpenNewItem(Resources.ReportGroupItemModelNrName);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ModelNumber, moduleNumber, 0, out temp))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ModelNumber, moduleNumber, 0, out string modelNumber))
             {
-                report.WriteItemResult(temp, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                report.WriteItemResult(modelNumber, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
             else
             {
@@ -179,9 +179,9 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Ser Nr
             report.OpenNewItem(Resources.ReportGroupItemSerNrName);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ProductId, moduleNumber, 0, out temp))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ProductId, moduleNumber, 0, out string serialNumber))
             {
-                report.WriteItemResult(temp, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                report.WriteItemResult(serialNumber, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
             else
             {
@@ -190,9 +190,9 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Hw Rev
             report.OpenNewItem(Resources.ReportGroupItemHwRevName);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.RevisionId, moduleNumber, 0, out temp))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.RevisionId, moduleNumber, 0, out string hwRevision))
             {
-                report.WriteItemResult(temp, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                report.WriteItemResult(hwRevision, ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
             }
             else
             {
@@ -201,11 +201,11 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Vendor Id
             report.OpenNewItem(Resources.ReportGroupItemVendorIdName, Resources.ReportGroupItemVendorIdDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.VendorId, moduleNumber, 0, out uint temp2))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.VendorId, moduleNumber, 0, out uint vendorId))
             {
                 // IDs are zero-padded hex: uint to 8 digits and ushort to 4, e.g. 0x1A ->
                 // "0000001A".
-                report.WriteItemResult(temp2.ToString("X8"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
+                report.WriteItemResult(vendorId.ToString("X8"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
             else
             {
@@ -214,9 +214,9 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Device Id
             report.OpenNewItem(Resources.ReportGroupItemDeviceIdName);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.DeviceId, moduleNumber, 0, out temp2))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.DeviceId, moduleNumber, 0, out uint deviceId))
             {
-                report.WriteItemResult(temp2.ToString("X8"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
+                report.WriteItemResult(deviceId.ToString("X8"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
             else
             {
@@ -225,9 +225,9 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Comp Id
             report.OpenNewItem(Resources.ReportGroupItemCompIdName, Resources.ReportGroupItemCompIdDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.CompId, moduleNumber, 0, out ushort temp3))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.CompId, moduleNumber, 0, out ushort componentId))
             {
-                report.WriteItemResult(temp3.ToString("X4"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
+                report.WriteItemResult(componentId.ToString("X4"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
             else
             {
@@ -236,9 +236,9 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Par Id
             report.OpenNewItem(Resources.ReportGroupItemParIdName, Resources.ReportGroupItemParIdDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ParameterId, moduleNumber, 0, out temp2))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ParameterId, moduleNumber, 0, out uint parId))
             {
-                report.WriteItemResult(temp2.ToString("X8"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
+                report.WriteItemResult(parId.ToString("X8"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
             else
             {
@@ -247,9 +247,9 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Par Comp Id
             report.OpenNewItem(Resources.ReportGroupItemParCompIdName, Resources.ReportGroupItemParCompIdDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ParameterCompId, moduleNumber, 0, out temp3))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ParameterCompId, moduleNumber, 0, out componentId))
             {
-                report.WriteItemResult(temp3.ToString("X4"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
+                report.WriteItemResult(componentId.ToString("X4"), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Hex);
             }
             else
             {
@@ -258,11 +258,11 @@ namespace VALVINOR.Hmi.Report.Lib
             report.CloseItem();
             //Get Raw Data
             report.OpenNewItem(Resources.ReportGroupItemRawDataName, Resources.ReportGroupItemRawDataDesc);
-            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.RawDataSize, moduleNumber, 0, out temp3))
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.RawDataSize, moduleNumber, 0, out componentId))
             {
                 // The size query gives the buffer length. A size of 0 gives an empty array, which
                 // is still passed to the RawData read.
-                var data = new byte[temp3];
+                var data = new byte[componentId];
                 if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.RawData, moduleNumber, 0, data))
                 {
                     // The raw data is only read after the size query succeeds, so the buffer
@@ -298,7 +298,7 @@ namespace VALVINOR.Hmi.Report.Lib
             // OnHours is never queried.
             for (byte i = 0; i < 4; i++)
             {
-                if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnCycles, moduleNumber, i, out uint temp))
+                if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnCycles, moduleNumber, i, out uint cycles))
                 {
                     if (!headerDone)
                     {
@@ -318,10 +318,10 @@ namespace VALVINOR.Hmi.Report.Lib
                     {
                         report.OpenNewItem(Resources.ReportGroupItemPowerOnCyclesName, Resources.ReportGroupItemPowerOnCyclesDesc);
                     }
-                    report.WriteItemResult(temp.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
+                    report.WriteItemResult(cycles.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
                     report.CloseItem();
 
-                    if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnHours, moduleNumber, i, out float temp2))
+                    if (NativeMethods.AdiGetModuleStatisticsValue(ModuleStatisticsValue.OnHours, moduleNumber, i, out float hours))
                     {
                         // headerDone is always true at this point, because OnHours is only read
                         // inside the OnCycles branch.
@@ -345,7 +345,7 @@ namespace VALVINOR.Hmi.Report.Lib
                         // OnHours comes back as fractional hours; the whole part is printed as
                         // hours and the fraction times 60 as minutes, truncated, e.g. 12.75 ->
                         // "12h 45min" and 0.99 -> "0h 59min".
-                        report.WriteItemResult((int)temp2 + "h " + (int)((temp2 - (int)temp2) * 60) + "min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        report.WriteItemResult((int)hours + "h " + (int)((hours - (int)hours) * 60) + "min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
                     }
                 }
@@ -358,7 +358,7 @@ namespace VALVINOR.Hmi.Report.Lib
             // answers, so a module without fans gets no empty Fans category.
             for (byte i = 0; i < 4; i++)
             {
-                if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Rpm, moduleNumber, i, out short temp))
+                if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Rpm, moduleNumber, i, out short speed))
                 {
                     if (!headerDone)
                     {
@@ -369,34 +369,34 @@ namespace VALVINOR.Hmi.Report.Lib
                     report.AddNewSubCategory(string.Format(Resources.ReportGroupPcModuleSubcategoryFanX, i + 1));
                     // When the alarm state cannot be read, the fan speed is shown without a
                     // warning rather than failing the item.
-                    if (!NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Alarm, moduleNumber, i, out bool temp2))
+                    if (!NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Alarm, moduleNumber, i, out bool tooSlowState))
                     {
-                        temp2 = false;
+                        tooSlowState = false;
                     }
                     report.OpenNewItem(Resources.ReportGroupItemFanCurrentName, Resources.ReportGroupItemFanCurrentDesc);
-                    report.WriteItemResult(temp.ToString(), temp2 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Rpm);
+                    report.WriteItemResult(speed.ToString(), tooSlowState ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Rpm);
                     report.CloseItem();
 
-                    if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Log, moduleNumber, i, out FanLog temp3))
+                    if (NativeMethods.AdiGetModuleFanValue(ModuleFanValue.Log, moduleNumber, i, out FanLog log))
                     {
                         report.OpenNewItem(Resources.ReportGroupItemPowerOnCyclesName, Resources.ReportGroupItemPowerOnCyclesDesc);
-                        report.WriteItemResult(temp3.onCyles.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
+                        report.WriteItemResult(log.onCyles.ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.Decimal);
                         report.CloseItem();
 
                         report.OpenNewItem(Resources.ReportGroupItemPowerOnHoursName, Resources.ReportGroupItemPowerOnHoursDesc);
                         // The fan log counts time in quarter hours: /4 gives whole hours and the
                         // remainder times 15 gives minutes, e.g. 10 -> "2h 30min".
-                        report.WriteItemResult($"{temp3.onHous / 4}h {temp3.onHous % 4 * 15}min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        report.WriteItemResult($"{log.onHous / 4}h {log.onHous % 4 * 15}min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
 
                         report.OpenNewItem(Resources.ReportGroupItemFanTooSlowName, Resources.ReportGroupItemFanTooSlowDesc);
-                        report.WriteItemResult($"{temp3.lowAlarmHours / 4}h {temp3.lowAlarmHours % 4 * 15}min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        report.WriteItemResult($"{log.lowAlarmHours / 4}h {log.lowAlarmHours % 4 * 15}min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
 
                         report.OpenNewItem(Resources.ReportGroupItemFanAlarmName, Resources.ReportGroupItemFanAlarmDesc);
                         // Only fatal alarm time raises a warning. Time spent too slow is reported
                         // without a flag.
-                        report.WriteItemResult($"{temp3.fatalAlarmHours / 4}h {temp3.fatalAlarmHours % 4 * 15}min", temp3.fatalAlarmHours > 0 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        report.WriteItemResult($"{log.fatalAlarmHours / 4}h {log.fatalAlarmHours % 4 * 15}min", log.fatalAlarmHours > 0 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
                     }
                 }
@@ -420,47 +420,47 @@ namespace VALVINOR.Hmi.Report.Lib
                     report.AddNewSubCategory(string.Format(Resources.ReportGroupPcModuleSubcategoryTempX, i + 1));
                     // When the alarm state cannot be read, the temperature is shown without a
                     // warning.
-                    if (!NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Alarm, moduleNumber, i, out bool temp2))
+                    if (!NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Alarm, moduleNumber, i, out bool tooHotState))
                     {
-                        temp2 = false;
+                        tooHotState = false;
                     }
                     report.OpenNewItem(Resources.ReportGroupItemTempCurrentName, Resources.ReportGroupItemTempCurrentDesc);
-                    report.WriteItemResult(temp.ToString("F2"), temp2 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.DegreeCentigrade);
+                    report.WriteItemResult(temp.ToString("F2"), tooHotState ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.DegreeCentigrade);
                     report.CloseItem();
 
-                    if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Log, moduleNumber, i, out AdiTemperatureLog temp3))
+                    if (NativeMethods.AdiGetModuleTemperatureValue(ModuleTemperatureValue.Log, moduleNumber, i, out AdiTemperatureLog log))
                     {
                         report.OpenNewItem(Resources.ReportGroupItemTempMaxName, Resources.ReportGroupItemTempMaxDesc);
                         // Logged temperatures are stored in quarter degrees, so dividing by 4.0
                         // gives degrees Celsius, e.g. 170 -> "42.50". The 4.0 keeps the division
                         // in floating point; integer division would drop the fraction.
-                        report.WriteItemResult(String.Format("{0:F2}", temp3.max.Temp / 4.0), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.DegreeCentigrade);
+                        report.WriteItemResult(String.Format("{0:F2}", log.max.Temp / 4.0), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.DegreeCentigrade);
                         report.CloseItem();
 
                         report.OpenNewItem(Resources.ReportGroupItemTempMaxLogName, Resources.ReportGroupItemTempMaxLogDesc);
                         // The same quarter-hour encoding as the fan log: hours = value / 4,
                         // minutes = remainder * 15.
-                        report.WriteItemResult($"{temp3.max.logHours / 4}h {temp3.max.logHours % 4 * 15}min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        report.WriteItemResult($"{log.max.logHours / 4}h {log.max.logHours % 4 * 15}min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
 
                         report.OpenNewItem(Resources.ReportGroupItemTempMaxAlarmName, Resources.ReportGroupItemTempMaxAlarmDesc);
                         // Any nonzero time spent in the maximum alarm is flagged as a warning,
                         // even when the current reading is normal.
-                        report.WriteItemResult($"{temp3.max.alarmHours / 4}h {temp3.max.alarmHours % 4 * 15}min", temp3.max.alarmHours > 0 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        report.WriteItemResult($"{log.max.alarmHours / 4}h {log.max.alarmHours % 4 * 15}min", log.max.alarmHours > 0 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
 
                         report.OpenNewItem(Resources.ReportGroupItemTempMinName, Resources.ReportGroupItemTempMinDesc);
-                        report.WriteItemResult(String.Format("{0:F2}", temp3.min.Temp / 4.0), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.DegreeCentigrade);
+                        report.WriteItemResult(String.Format("{0:F2}", log.min.Temp / 4.0), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.DegreeCentigrade);
                         report.CloseItem();
 
                         report.OpenNewItem(Resources.ReportGroupItemTempMinLogName, Resources.ReportGroupItemTempMinLogDesc);
-                        report.WriteItemResult($"{temp3.min.logHours / 4}h {temp3.min.logHours % 4 * 15}min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        report.WriteItemResult($"{log.min.logHours / 4}h {log.min.logHours % 4 * 15}min", ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
 
                         report.OpenNewItem(Resources.ReportGroupItemTempMinAlarmName, Resources.ReportGroupItemTempMinAlarmDesc);
                         // Any nonzero time spent in the minimum alarm is flagged as a warning, in
                         // the same way as the maximum alarm.
-                        report.WriteItemResult($"{temp3.min.alarmHours / 4}h {temp3.min.alarmHours % 4 * 15}min", temp3.min.alarmHours > 0 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
+                        report.WriteItemResult($"{log.min.alarmHours / 4}h {log.min.alarmHours % 4 * 15}min", log.min.alarmHours > 0 ? ReportWriter.ErrorValue.Warning : ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                         report.CloseItem();
                     }
                 }

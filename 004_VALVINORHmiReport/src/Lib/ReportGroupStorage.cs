@@ -61,7 +61,7 @@ namespace VALVINOR.Hmi.Report.Lib
         /// </summary>
         public override void Create()
         {
-            var firstDevice = false;
+            var groupCreated = false;
             // One searcher is reused for the three failure-prediction classes in root\wmi. Only
             // the Query changes between calls.
             // Searchers, collections and enumerators are disposed when Create is left.
@@ -78,16 +78,16 @@ namespace VALVINOR.Hmi.Report.Lib
             using var smartStatus = smartStatusCollection.GetEnumerator();
             // Only SCSI and IDE interface drives are listed, so the search returns no other drive
             // types.
-            using var diskDrives = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_DiskDrive WHERE interfaceType='SCSI' OR interfaceType='IDE'"));
-            using var disks = diskDrives.Get();
+            using var diskSearcher = new ManagementObjectSearcher(new SelectQuery("SELECT * FROM Win32_DiskDrive WHERE interfaceType='SCSI' OR interfaceType='IDE'"));
+            using var disks = diskSearcher.Get();
             foreach (var disk in disks)
             {
                 // The first disk opens the report group and every later disk adds a category under
                 // it.
-                if (!firstDevice)
+                if (!groupCreated)
                 {
                     report.AddNewGroup(Resources.ReportGroupStorageGroupName, Resources.ReportGroupStorageGroupDescription, disk["Model"].ToString(), Resources.ReportGroupStorageSubcategoryStorageInfo);
-                    firstDevice = true;
+                    groupCreated = true;
                 }
                 else
                 {
@@ -101,16 +101,16 @@ namespace VALVINOR.Hmi.Report.Lib
                 report.WriteItemResult(disk["FirmwareRevision"].ToString(), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.String);
                 report.CloseItem();
                 report.OpenNewItem(Resources.ReportGroupStorageItemSizeName, null);
-                var device_size = Convert.ToUInt64(disk["Size"]);
+                var deviceSize = Convert.ToUInt64(disk["Size"]);
                 // The comparison is strict, so a disk of exactly 1 GiB is shown as 1024.00 MB. For
                 // example, 500107862016 bytes / 1073741824 gives "465.76" GB.
-                if (device_size > memorySize1gb)
+                if (deviceSize > memorySize1gb)
                 {
-                    report.WriteItemResult(string.Format("{0:F2}", (float)device_size / (float)memorySize1gb), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
+                    report.WriteItemResult(string.Format("{0:F2}", deviceSize / (float)memorySize1gb), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.GigaByte);
                 }
                 else
                 {
-                    report.WriteItemResult(string.Format("{0:F2}", (float)device_size / (float)memorySize1mb), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.MegaByte);
+                    report.WriteItemResult(string.Format("{0:F2}", deviceSize / (float)memorySize1mb), ReportWriter.ErrorValue.No, ReportWriter.ItemFormat.MegaByte);
                 }
 
                 report.CloseItem();
@@ -269,7 +269,7 @@ namespace VALVINOR.Hmi.Report.Lib
                             // An attribute passes while its current value is at or above the
                             // threshold. A single failing attribute marks the whole table with
                             // ErrorValue.Another.
-                            attribute.IsOk = attribute.Current >= attribute.Threshold ? true : false;
+                            attribute.IsOk = attribute.Current >= attribute.Threshold;
                             if (!attribute.IsOk)
                             {
                                 status = true;

@@ -35,13 +35,13 @@ namespace VALVINOR.Hmi.Report.Lib
 
       // Only create report group if we are running on Automation 07/09/08
       CmosBatteryState state;
-      DeviceType type;
+      DeviceType deviceType;
 
       try
       {
         // Only the device-type call is guarded against DllNotFoundException; the calls after it
         // run only if this first one loaded the driver library.
-        if (!NativeMethods.AdiGetDeviceType(out type) || type == DeviceType.None)
+        if (!NativeMethods.AdiGetDeviceType(out deviceType) || deviceType == DeviceType.None)
         {
           return;
         }

@@ -47,7 +47,7 @@ namespace VALVINOR.Hmi.Report.Library
             Watt,
             Decibel,
             Binary
-        };
+        }
 
         public enum ErrorValue
         {

@@ -32,14 +32,14 @@ namespace VALVINOR.Hmi.Report.Lib
         /// Initialized to match the default constants, because deserializing keeps these values for
         /// elements missing from the XML.
         /// </summary>
-        public int OnBatteryShutdownDelay { get; set; } = 5;
+        public int OnBatteryShutdownDelay { get; set; } = onBatteryShutdownDelayDefault;
         /// <summary>
         /// Chooses the delay's unit: true means seconds.
         /// </summary>
         public bool OnBatteryShutdownDelaySeconds { get; set; }
 
         public bool TurnOffUpsEnable { get; set; }
-        public short TurnOffUpsDelay { get; set; } = 180;
+        public short TurnOffUpsDelay { get; set; } = turnOffUpsDelayDefault;
         #endregion
     }
 }

@@ -41,17 +41,17 @@ namespace VALVINOR.Hmi.Report.Lib
             FileVersionInfo assemblyInfo = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location);
             textWriter.WriteLine("Version: " + assemblyInfo.ProductName + " V" + assemblyInfo.FileVersion);
 
-            String brModel = "Not supported";
+            String deviceType = "Not supported";
             // Without the native library the device type stays "Not supported" instead of failing
             // the whole report.
             try
             {
-                NativeMethods.AdiGetHardwareValue(HardwareValue.AdiHwValBrDeviceType, out brModel);
+                NativeMethods.AdiGetHardwareValue(HardwareValue.AdiHwValBrDeviceType, out deviceType);
             }
             catch (DllNotFoundException)
             {
             }
-            textWriter.WriteLine("Device type: " + brModel);
+            textWriter.WriteLine("Device type: " + deviceType);
             textWriter.WriteLine("Computer: " + Environment.MachineName);
             textWriter.WriteLine("Author: " + Environment.UserName);
             textWriter.WriteLine("Date: " + DateTime.Now.ToString("yyyy-MM-dd"));
@@ -100,8 +100,7 @@ namespace VALVINOR.Hmi.Report.Lib
             }
             textWriter.WriteLine(categoryName);
             // Underline matches the heading length, e.g. "Memory" gets "------".
-            string lineString = new string('-', categoryName.Length);
-            textWriter.WriteLine(lineString);
+            textWriter.WriteLine(new string('-', categoryName.Length));
         }
 
         public override void AddNewCategoryWithManualSubCats(string categoryName)
@@ -133,8 +132,7 @@ namespace VALVINOR.Hmi.Report.Lib
             if (category != null)
             {
                 textWriter.WriteLine(category);
-                string lineString = new string('-', category.Length);
-                textWriter.WriteLine(lineString);
+                textWriter.WriteLine(new string('-', category.Length));
                 // The category written here counts as the first, so a following AddNewCategory is
                 // separated by a blank line.
                 firstCategoryWritten = true;

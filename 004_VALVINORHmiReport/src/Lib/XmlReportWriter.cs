@@ -29,7 +29,7 @@ namespace VALVINOR.Hmi.Report.Lib
         /// to add them with AddNewSubCategory; a real subcategory with this exact name would also
         /// be suppressed.
         /// </summary>
-        private const string manuelSubCats = "MANUALSUBCATS";
+        private const string manualSubCats = "MANUALSUBCATS";
 
 
         public XmlReportWriter(string fileName)
@@ -42,7 +42,7 @@ namespace VALVINOR.Hmi.Report.Lib
             // The stylesheet sits beside the report with the same base name, and the processing
             // instruction refers to it by file name only, so both files must stay in the same
             // folder.
-            string xslFileName = System.IO.Path.ChangeExtension(fileName, "xsl");
+            string xslFileName = Path.ChangeExtension(fileName, "xsl");
             CreateStyleSheet(xslFileName);
             xslFileName = Path.GetFileName(xslFileName);
 
@@ -59,15 +59,15 @@ namespace VALVINOR.Hmi.Report.Lib
             FileVersionInfo assemblyInfo = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location);
             xmlWriter.WriteElementString("Version", assemblyInfo.ProductName + " V" + assemblyInfo.FileVersion);
 
-            String brModel = "Not supported";
+            String deviceType = "Not supported";
             try
             {
-                NativeMethods.AdiGetHardwareValue(HardwareValue.AdiHwValBrDeviceType, out brModel);
+                NativeMethods.AdiGetHardwareValue(HardwareValue.AdiHwValBrDeviceType, out deviceType);
             }
             catch(DllNotFoundException)
             {
             }
-            xmlWriter.WriteElementString("BrDeviceType", brModel);
+            xmlWriter.WriteElementString("BrDeviceType", deviceType);
 			
             xmlWriter.WriteElementString("Time", DateTime.Now.ToString("HH:mm:ss"));
             xmlWriter.WriteElementString("Date", DateTime.Now.ToString("yyyy-MM-dd"));
@@ -96,29 +96,29 @@ namespace VALVINOR.Hmi.Report.Lib
 
             xmlWriter.WriteStartElement("Footer");
 
-            string status = String.Empty;
+            string state = String.Empty;
             // Abort takes precedence over error and alarm flags.
             if (aborted)
             {
-                status = "Aborted by the user";
+                state = "Aborted by the user";
             }
             else if (!errors && !alarms)
             {
-                status = "Completed";
+                state = "Completed";
             }
             else if (errors && !alarms)
             {
-                status = "Completed with errors";
+                state = "Completed with errors";
             }
             else if (!errors && alarms)
             {
-                status = "Completed with alarms";
+                state = "Completed with alarms";
             }
             else if (errors && alarms)
             {
-                status = "Completed with alarms and errors";
+                state = "Completed with alarms and errors";
             }
-            xmlWriter.WriteElementString("State", status);
+            xmlWriter.WriteElementString("State", state);
 
             xmlWriter.WriteEndElement();
 
@@ -165,7 +165,7 @@ namespace VALVINOR.Hmi.Report.Lib
             // leaves none open.
             if (subCategory != null)
             {
-                if(subCategory != manuelSubCats)
+                if(subCategory != manualSubCats)
                 {
                     xmlWriter.WriteStartElement("SubCategory");
                     xmlWriter.WriteElementString("SubCategoryName", subCategory);
@@ -182,7 +182,7 @@ namespace VALVINOR.Hmi.Report.Lib
 
         public override void AddNewGroupWithManualSubCats(string groupName, string groupDescription, string category = null)
         {
-            AddNewGroup(groupName, groupDescription, category, manuelSubCats);
+            AddNewGroup(groupName, groupDescription, category, manualSubCats);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace VALVINOR.Hmi.Report.Lib
 
             if (subCategoryName != null)
             {
-                if( subCategoryName != manuelSubCats)
+                if( subCategoryName != manualSubCats)
                 {
                     xmlWriter.WriteStartElement("SubCategory");
                     xmlWriter.WriteElementString("SubCategoryName", subCategoryName);
@@ -221,7 +221,7 @@ namespace VALVINOR.Hmi.Report.Lib
 
         public override void AddNewCategoryWithManualSubCats(string categoryName)
         {
-            AddNewCategory(categoryName, manuelSubCats);
+            AddNewCategory(categoryName, manualSubCats);
         }
 
         /// <summary>
@@ -363,23 +363,23 @@ namespace VALVINOR.Hmi.Report.Lib
 					break;
 			}
 
-            string result;
+            string status;
             switch (errorValue)
             {
                 case ErrorValue.No:
-                    result = "Passed";
+                    status = "Passed";
                     break;
                 case ErrorValue.Failed:
-                    result = "Failed";
+                    status = "Failed";
                     errors = true;
                     break;
                 case ErrorValue.SensorAlarm:
-                    result = "Alarm";
+                    status = "Alarm";
                     alarms = true;
                     break;
                 // Any unrecognized error value is treated as a failure and sets the error flag.
                 default:
-                    result = "Failed";
+                    status = "Failed";
                     errors = true;
                     break;
             }
@@ -391,7 +391,7 @@ namespace VALVINOR.Hmi.Report.Lib
             xmlWriter.WriteString(value);
             xmlWriter.WriteEndElement();
 
-            xmlWriter.WriteElementString("Status", result);
+            xmlWriter.WriteElementString("Status", status);
         }
 
         /// <summary>
