@@ -92,8 +92,8 @@ namespace VALVINOR.Hmi.Report.Library
             // Panel module or local panel (PanelType == Panel) or mobile panel controller (PanelType == Controller)?
             bool isLocalPanel = false;
             // A linked panel that is not local gets only the short status group, and only once,
-            // through Module0. isLocalPanel stays false when the linked query fails, which leads to the
-            // Module2 check below.
+            // through Module0. isLocalPanel stays false when the linked query fails, which leads to
+            // the Module2 check below.
             if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLinked, out bool panelLinked) && panelLinked)
             {
                 // A failed PanelIsLocal query is handled the same as a non-local panel.
@@ -228,8 +228,8 @@ namespace VALVINOR.Hmi.Report.Library
         [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", MessageId = "System.ComponentModel.Win32Exception.#ctor(System.Int32)", Justification = "Not needed.")]
         private void CommonInfo()
         {
-            // The link item shows the PanelIsLocal value. When that query fails, `panelLocal` is false
-            // and the lock items are skipped.
+            // The link item shows the PanelIsLocal value. When that query fails, `panelLocal` is
+            // false and the lock items are skipped.
             report.OpenNewItem(name: Properties.Resources.ReportGroupPanelModuleItemPanelLinkedName);
             if (NativeMethods.AdiGetHardwareValue(HardwareValue.PanelLocal, out bool panelLocal))
             {
